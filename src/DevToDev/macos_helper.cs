@@ -1,0 +1,69 @@
+using UnityEngine;
+using System.Diagnostics;
+using DevToDev;
+using Debug = UnityEngine.Debug;
+
+namespace DevToDev
+{
+	public class MacOSHelperNative
+	{
+
+	}
+
+	public class MacOSHelper
+	{
+		/// <summary>
+		/// Every member here returns null or does nothing, so callers must handle a null result and
+		/// expect no effect.
+		/// </summary>
+		public static string dtd_g()
+		{
+			return null;
+		}
+
+		public static string dtd_o()
+		{
+			return null;
+		}
+
+		public static string dtd_p()
+		{
+			return null;
+		}
+
+		public static string dtd_a()
+		{
+			return null;
+		}
+
+		public static string dtd_e()
+		{
+			return null;
+		}
+
+		public static string dtd_f()
+		{
+			return null;
+		}
+
+		public static string dtd_d()
+		{
+			return null;
+		}
+
+		public static void dtd_z()
+		{
+
+		}
+
+		public static string dtd_i(string a)
+		{
+			return null;
+		}
+
+		public static void dtd_j(string a)
+		{
+
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace GALMEZA.Billing.Verification
+{
+    public class CmdProcessor
+    {
+        public CmdProcessor()
+        {
+        }
+    }
+}

@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using System.Text;
+
+namespace GALMEZA.Billing.Verification
+{
+    [Serializable]
+    public class VerificationData : IPurchaseData
+    {
+        public VerificationData(string productID, string token, string transactionId, string email, bool isPurchasedByStore, PurchaseType type, StoreType store)
+        {
+            ProductID = productID;
+            Token = token;
+            Email = email;
+            IsPurchasedByStore = isPurchasedByStore;
+            Type = type;
+            Store = store;
+            TransactionID = transactionId;
+        }
+
+        public VerificationData()
+        {
+        }
+
+        public string Email
+        {
+            get;
+            private set;
+        }
+
+        public string ProductID
+        {
+            get;
+            private set;
+        }
+
+        public string Token
+        {
+            get;
+            private set;
+        }
+
+        public bool IsPurchasedByStore
+        {
+            get;
+            private set;
+        }
+
+        public PurchaseType Type
+        {
+            get;
+            private set;
+        }
+
+        public StoreType Store
+        {
+            get;
+            private set;
+        }
+
+        public long PaymentID
+        {
+            get;
+            set;
+        }
+
+        public string TransactionID
+        {
+            get;
+            set;
+        }
+
+        public byte[] ToBytes(byte applicationID)
+        {
+            string currEmail = Email;
+            string currToken = Token;
+            string currProductId = ProductID;
+            byte currProductType = Type == PurchaseType.Subscription ? (byte)Commands.RegisterSubscriptionAndReturnPaymentID : (byte)Commands.RegisterTransactionAndReturnPaymentID;
+            byte isConsumable = Type == PurchaseType.Consumable ? (byte)1 : (byte)0;
+
+            var enc = Encoding.UTF8;
+            int length = 1;
+
+            byte[] emailLength = new byte[] { (byte)currEmail.Length };
+            length += sizeof(byte);
+            byte[] emailBytes = enc.GetBytes(currEmail);
+            length += emailBytes.Length;
+
+            byte[] tokenLength = (currToken.Length <= 255) ? new byte[] { (byte)(0), (byte)(currToken.Length) } : 
+                BitConverter.GetBytes(currToken.Length);
+            length += sizeof(short);
+            byte[] tokenBytes = enc.GetBytes(currToken);
+            length += tokenBytes.Length;
+
+            byte[] productIdLength = new byte[] { (byte)currProductId.Length };
+            length += sizeof(byte);
+            byte[] productIdBytes = enc.GetBytes(currProductId);
+            length += productIdBytes.Length;
+
+            length += 3;
+
+            using (MemoryStream stream = new MemoryStream(length))
+            {
+                stream.WriteByte(currProductType);
+                stream.Write(emailLength, 0, emailLength.Length);
+                stream.Write(emailBytes, 0, emailBytes.Length);
+                stream.Write(tokenLength, 0, tokenLength.Length);
+                stream.Write(tokenBytes, 0, tokenBytes.Length);
+                stream.Write(productIdLength, 0, productIdLength.Length);
+                stream.Write(productIdBytes, 0, productIdBytes.Length);
+                stream.WriteByte(applicationID);
+                stream.WriteByte(isConsumable);
+                stream.WriteByte((byte)Store);
+                return Utils.EncryptCommand(stream.GetBuffer());
+            }
+        }
+    }
+}
