@@ -1,0 +1,63 @@
+// Stands in for the Unity engine's Social API as the sign-in service: the local user is not signed in and
+// Authenticate answers false, unless a test's own call (EngineHost.SignInSocial) signed it in.
+using System;
+using UnityEngine.SocialPlatforms;
+
+namespace UnityEngine.SocialPlatforms
+{
+    public interface IUserProfile
+    {
+        string userName { get; }
+        string id { get; }
+    }
+
+    public interface ILocalUser : IUserProfile
+    {
+        bool authenticated { get; }
+        bool underage { get; }
+        void Authenticate(Action<bool> callback);
+        void Authenticate(Action<bool, string> callback);
+    }
+
+    public interface ISocialPlatform
+    {
+        ILocalUser localUser { get; }
+    }
+}
+
+namespace UnityEngine
+{
+    public static partial class Social
+    {
+        public static ISocialPlatform Active { get; set; } = new StandInPlatform();
+        public static ILocalUser localUser => Active.localUser;
+
+        internal sealed class StandInPlatform : ISocialPlatform
+        {
+            internal readonly StandInUser _user = new StandInUser();
+
+            public ILocalUser localUser => _user;
+        }
+
+        internal sealed class StandInUser : ILocalUser
+        {
+            internal string _id;
+            internal string _userName;
+
+            public bool authenticated => _id != null;
+            public bool underage => false;
+            public string id => _id ?? "0";
+            public string userName => _userName ?? "";
+
+            public void Authenticate(Action<bool> callback)
+            {
+                callback?.Invoke(authenticated);
+            }
+
+            public void Authenticate(Action<bool, string> callback)
+            {
+                callback?.Invoke(authenticated, authenticated ? null : "Not signed in");
+            }
+        }
+    }
+}
