@@ -144,6 +144,7 @@ namespace UnityEngine
             Platform = RuntimePlatform.Android;
             Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Social.Active = new Social.StandInPlatform();
+            SignOutSocial();
             EventSystem.current = null;
             PlayerPrefs.Forget();
             if (s_tempDataPath != null && s_tempDataPath != persistentDataPath)
@@ -210,14 +211,13 @@ namespace UnityEngine
 
         public static void SignInSocial(string id, string userName = null)
         {
-            var user = ((Social.StandInPlatform)Social.Active)._user;
-            user._id = id;
-            user._userName = userName ?? id;
+            Social.s_user._id = id;
+            Social.s_user._userName = userName ?? id;
         }
 
         public static void SignOutSocial()
         {
-            ((Social.StandInPlatform)Social.Active)._user._id = null;
+            Social.s_user._id = null;
         }
 
         // The app going to the background (true) or coming back (false): OnApplicationPause on live behaviours.

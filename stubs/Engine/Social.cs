@@ -29,14 +29,14 @@ namespace UnityEngine
 {
     public static partial class Social
     {
+        internal static readonly StandInUser s_user = new StandInUser();
+
         public static ISocialPlatform Active { get; set; } = new StandInPlatform();
         public static ILocalUser localUser => Active.localUser;
 
         internal sealed class StandInPlatform : ISocialPlatform
         {
-            internal readonly StandInUser _user = new StandInUser();
-
-            public ILocalUser localUser => _user;
+            public ILocalUser localUser => s_user;
         }
 
         internal sealed class StandInUser : ILocalUser
