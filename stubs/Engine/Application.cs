@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Runtime.InteropServices;
 using Newtonsoft.Json;
 
 namespace UnityEngine
@@ -31,17 +30,12 @@ namespace UnityEngine
     public static partial class Application
     {
         public static string persistentDataPath => EngineHost.s_dataPath;
-        public static string temporaryCachePath => Path.GetTempPath();
-        public static string dataPath => AppContext.BaseDirectory;
         public static string version => EngineHost.AppVersion;
         public static string identifier => EngineHost.AppIdentifier;
         public static RuntimePlatform platform => EngineHost.Platform;
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static NetworkReachability internetReachability => EngineHost.Reachability;
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
 
         public static void Quit()
         {
@@ -152,10 +146,6 @@ namespace UnityEngine
                 return File.ReadAllText(file).Trim();
             }
         }
-
-        public static string deviceModel => "Engine stand-in";
-        public static string deviceName => Environment.MachineName;
-        public static string operatingSystem => RuntimeInformation.OSDescription;
     }
 
     public static partial class Debug

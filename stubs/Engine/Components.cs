@@ -9,9 +9,7 @@ namespace UnityEngine
     public partial class Camera : Behaviour
     {
         public static Camera[] allCameras => Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
-        public static int allCamerasCount => allCameras.Length;
         public static Camera main => allCameras.FirstOrDefault(c => c.CompareTag("MainCamera"));
-        public float fieldOfView { get; set; } = 60f;
     }
 
     public enum HumanBodyBones
@@ -58,8 +56,6 @@ namespace UnityEngine
     {
         [NonSerialized] internal Dictionary<HumanBodyBones, Transform> _bones = new Dictionary<HumanBodyBones, Transform>();
         [NonSerialized] private Dictionary<string, object> _parameters = new Dictionary<string, object>();
-
-        public float speed { get; set; } = 1f;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -114,9 +110,6 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public bool mute { get; set; }
-        public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public float spatialBlend { get; set; }
 
         public bool isPlaying => _playing && (loop || Time.time < _playEnd) || Time.time < _oneShotEnd;
@@ -150,8 +143,6 @@ namespace UnityEngine
     public partial class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     public partial class Material : Object

@@ -23,7 +23,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup => s_unscaledTime;
         public static float timeSinceLevelLoad => s_time - s_levelLoadTime;
         public static int frameCount => s_frameCount;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
 
         public static float timeScale
         {
@@ -60,10 +59,6 @@ namespace UnityEngine
         {
             _seconds = seconds;
         }
-    }
-
-    public sealed partial class WaitForEndOfFrame : YieldInstruction
-    {
     }
 
     public abstract partial class CustomYieldInstruction : IEnumerator
@@ -122,18 +117,6 @@ namespace UnityEngine
         public override bool keepWaiting => !_predicate();
     }
 
-    public sealed partial class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting => _predicate();
-    }
-
     public partial class AsyncOperation : YieldInstruction
     {
         [NonSerialized] internal bool _done;
@@ -141,7 +124,6 @@ namespace UnityEngine
         public bool isDone => IsDone();
         public float progress => isDone ? 1f : 0f;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
         public event Action<AsyncOperation> completed;
 

@@ -84,11 +84,6 @@ namespace UnityEngine
             return _children[index];
         }
 
-        public int GetSiblingIndex()
-        {
-            return _parent == null ? 0 : _parent._children.IndexOf(this);
-        }
-
         public Transform Find(string n)
         {
             var current = this;
@@ -172,16 +167,6 @@ namespace UnityEngine
         public Vector3 InverseTransformDirection(Vector3 direction)
         {
             return Quaternion.Inverse(rotation) * direction;
-        }
-
-        public void Translate(Vector3 translation)
-        {
-            position += rotation * translation;
-        }
-
-        public void Rotate(Vector3 eulers)
-        {
-            _localRotation = _localRotation * Quaternion.Euler(eulers);
         }
 
         public void LookAt(Vector3 worldPosition)

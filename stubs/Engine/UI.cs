@@ -82,13 +82,6 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem)
         {
         }
-
-        public bool used { get; private set; }
-
-        public void Use()
-        {
-            used = true;
-        }
     }
 
     public partial class PointerEventData : BaseEventData
@@ -99,8 +92,6 @@ namespace UnityEngine.EventSystems
 
         public int pointerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public Vector2 delta { get; set; }
         public GameObject pointerPress { get; set; }
     }
 }
@@ -185,6 +176,5 @@ namespace UnityEngine.Advertisements
     // Nothing of Unity Ads is used; this type lets the scripts' `using UnityEngine.Advertisements;` compile.
     public static partial class Advertisement
     {
-        public static bool isInitialized => false;
     }
 }

@@ -39,7 +39,6 @@ namespace UnityEngine.Networking
         public bool isHttpError => _done && responseCode >= 400;
         public string error { get; private set; }
         public long responseCode { get; private set; }
-        public float downloadProgress => _done ? 1f : 0f;
 
         public static UnityWebRequest Get(string uri)
         {
@@ -91,10 +90,6 @@ namespace UnityEngine.Networking
             _done = true;
         }
 
-        public void Abort()
-        {
-        }
-
         public void Dispose()
         {
         }
@@ -121,7 +116,6 @@ namespace UnityEngine.Networking
 
         public byte[] data => _data;
         public string text => _data == null ? null : Encoding.UTF8.GetString(_data);
-        public bool isDone => _data != null;
 
         public void Dispose()
         {
@@ -189,16 +183,6 @@ namespace UnityEngine
         public string error => isDone ? _request.error : null;
         public byte[] bytes => isDone ? _request.downloadHandler.data ?? new byte[0] : new byte[0];
         public string text => isDone ? _request.downloadHandler.text ?? "" : "";
-
-        public Texture2D texture
-        {
-            get
-            {
-                var t = new Texture2D(2, 2);
-                t.LoadImage(bytes);
-                return t;
-            }
-        }
 
         public void Dispose()
         {
