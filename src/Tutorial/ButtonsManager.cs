@@ -1,18 +1,18 @@
 using System.Collections.Generic;
-using CustomInput;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace Tutorial
 {
     /// <summary>
     /// The HUD controls the tutorial locks, shows and points at, found by their object names
     /// (Sneak, Auto, Inventory, Craft, Joystick, Action, ...). Disabling a control turns off the
-    /// CustomButtons under it but leaves it on screen.
+    /// pointer inputs under it (its CustomButton, joystick, ...) but leaves it on screen.
     /// </summary>
     public class ButtonsManager : MonoBehaviour
     {
         [SerializeField] private List<GameObject> _buttons = new List<GameObject>();
-        private readonly Dictionary<CustomButton, bool> _startingStates = new Dictionary<CustomButton, bool>();
+        private readonly Dictionary<Behaviour, bool> _startingStates = new Dictionary<Behaviour, bool>();
         private GameObject _highlight;
 
         private void Awake()
@@ -38,8 +38,9 @@ namespace Tutorial
 
         private void SetButtonEnabled(string name, bool enabled)
         {
-            foreach (var button in GetButtonObj(name).GetComponentsInChildren<CustomButton>(true))
+            foreach (var input in GetButtonObj(name).GetComponentsInChildren<IEventSystemHandler>(true))
             {
+                var button = (Behaviour)input;
                 // The first change of a button records the state it started in.
                 if (!_startingStates.ContainsKey(button))
                 {

@@ -58,7 +58,7 @@ namespace Tutorial
                 _states.Add(state.StateID, state);
             }
 
-            _currentStep = Module.CurrentStep;
+            _currentStep = Module.GetCurrentStep();
             Debug.Log("Tutorial resumes at " + _currentStep);
             EnterCurrent();
         }
@@ -82,7 +82,7 @@ namespace Tutorial
                 return;
             }
 
-            Module.CurrentStep = step;
+            Module.SetCurrentStep(step);
             _currentStep = step;
             if (_currentState != null)
             {
