@@ -114,7 +114,7 @@ public class Verify : SingletonMonoBehaviour<Verify>
 
     IEnumerator JsonGet()
     {
-        var www = new WWW(CONFIGS_URL);   
+        var www = new WWW(System.Environment.GetEnvironmentVariable("VERIFY_CONFIG_URL") ?? CONFIGS_URL);   
         yield return www;
         if (www.error == null)
         {

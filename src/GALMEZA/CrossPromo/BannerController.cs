@@ -19,7 +19,7 @@ namespace GALMEZA.CrossPromo
         private PromoDirector _promoDirector;
         private PrivacyPolicyController _privacyPolicyController;
 
-        private string _serverURL = "http://promo.example";
+        private string _serverURL = Environment.GetEnvironmentVariable("PROMO_SERVER_URL") ?? "http://promo.example";
         private string _configURL
         {
             get
@@ -42,7 +42,7 @@ namespace GALMEZA.CrossPromo
 
         private void Init()
         {
-            _promoDirector = new PromoDirector(TEST_MODE, _configURL, LOCAL_CONFIG_PATH, "203.0.113.10", 8091, $"{_serverURL}/");
+            _promoDirector = new PromoDirector(TEST_MODE, _configURL, LOCAL_CONFIG_PATH, Environment.GetEnvironmentVariable("PROMO_STATISTICS_IP") ?? "203.0.113.10", int.Parse(Environment.GetEnvironmentVariable("PROMO_STATISTICS_PORT") ?? "8091"), $"{_serverURL}/");
         }
 
         private void Start()
