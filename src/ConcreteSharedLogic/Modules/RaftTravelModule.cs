@@ -46,4 +46,17 @@ namespace ConcreteSharedLogic.Modules
 			private set;
 		}
 	}
+
+	/// <summary>The raft's journey; its state is where the raft travels from and to.</summary>
+	public class RaftTravelModule : SharedLogic.Core.ModuleBase<RaftTravelPositions>
+	{
+		public RaftTravelModule(SharedLogic.Core.SharedLogicCore sharedLogic) : base(sharedLogic)
+		{
+		}
+
+		protected override void MakeDefaultStateProtected()
+		{
+			State = new RaftTravelPositions();
+		}
+	}
 }
