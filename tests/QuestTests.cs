@@ -10,6 +10,8 @@ using SharedLogic.Event;
 using Xunit;
 using P = ConcreteSharedLogic.Modules.QuestModule.QuestParameterType;
 
+// Definitions load through the engine stand-in's Resources, and analytics log through it.
+[Collection("Engine")]
 public class QuestTests
 {
     private readonly SharedLogicCore _logic = ConcreteSLCreater.CreateNewSharedLogic(null);

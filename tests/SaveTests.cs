@@ -16,6 +16,8 @@ using SharedLogic.Models;
 using Xunit;
 using P = ConcreteSharedLogic.Modules.QuestModule.QuestParameterType;
 
+// Definitions load through the engine stand-in's Resources; CryptoData.OnCheatDetect is shared.
+[Collection("Engine")]
 public class SaveTests
 {
     private static SharedLogicCore PlayedLogic()
