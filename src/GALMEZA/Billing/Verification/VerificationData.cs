@@ -25,37 +25,37 @@ namespace GALMEZA.Billing.Verification
         public string Email
         {
             get;
-            private set;
+            set;
         }
 
         public string ProductID
         {
             get;
-            private set;
+            set;
         }
 
         public string Token
         {
             get;
-            private set;
+            set;
         }
 
         public bool IsPurchasedByStore
         {
             get;
-            private set;
+            set;
         }
 
         public PurchaseType Type
         {
             get;
-            private set;
+            set;
         }
 
         public StoreType Store
         {
             get;
-            private set;
+            set;
         }
 
         public long PaymentID
@@ -86,8 +86,7 @@ namespace GALMEZA.Billing.Verification
             byte[] emailBytes = enc.GetBytes(currEmail);
             length += emailBytes.Length;
 
-            byte[] tokenLength = (currToken.Length <= 255) ? new byte[] { (byte)(0), (byte)(currToken.Length) } : 
-                BitConverter.GetBytes(currToken.Length);
+            byte[] tokenLength = new byte[] { (byte)(currToken.Length >> 8), (byte)(currToken.Length) };
             length += sizeof(short);
             byte[] tokenBytes = enc.GetBytes(currToken);
             length += tokenBytes.Length;

@@ -1,0 +1,6 @@
+namespace GALMEZA.Billing.Verification
+{
+    public interface IVerificator
+    {
+    }
+}

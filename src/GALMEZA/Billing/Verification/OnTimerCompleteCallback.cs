@@ -1,0 +1,4 @@
+namespace GALMEZA.Billing.Verification
+{
+    public delegate void OnTimerCompleteCallback(Timer timer);
+}
