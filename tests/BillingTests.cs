@@ -10,7 +10,7 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class BillingTests : IDisposable
+public class BillingTests : EngineTest
 {
     private const float Step = 0.02f;
 
@@ -19,12 +19,12 @@ public class BillingTests : IDisposable
 
     public BillingTests()
     {
-        EngineHost.Reset();
         _server.Start(0);
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
+        base.Dispose();
         _server.Stop();
     }
 

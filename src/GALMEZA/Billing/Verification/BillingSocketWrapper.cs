@@ -1,6 +1,6 @@
 using System;
+using System.Net;
 using System.Net.Sockets;
-using System.Threading.Tasks;
 
 namespace GALMEZA.Billing.Verification
 {
@@ -13,8 +13,8 @@ namespace GALMEZA.Billing.Verification
 
         private ConnectionInfo _connectionInfo;
         private Socket _socket;
-        private Task _connectTask;
         private bool _isConnected;
+        private bool _connectFailed;
         private byte[] _answerBuffer = new byte[ushort.MaxValue];
         private int _answerLength;
 
@@ -38,9 +38,19 @@ namespace GALMEZA.Billing.Verification
         public void Connect()
         {
             _socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            _connectTask = _socket.ConnectAsync(_connectionInfo.IPAddress, _connectionInfo.Port);
+            _socket.Blocking = false;
             _isConnected = false;
+            _connectFailed = false;
             _answerLength = 0;
+
+            try
+            {
+                _socket.Connect(IPAddress.Parse(_connectionInfo.IPAddress), _connectionInfo.Port);
+            }
+            catch (SocketException e)
+            {
+                _connectFailed = e.SocketErrorCode != SocketError.WouldBlock && e.SocketErrorCode != SocketError.InProgress;
+            }
         }
 
         public void Write(byte[] data)
@@ -68,7 +78,6 @@ namespace GALMEZA.Billing.Verification
             }
 
             _socket = null;
-            _connectTask = null;
         }
 
         public void Update()
@@ -80,14 +89,12 @@ namespace GALMEZA.Billing.Verification
 
             if (!_isConnected)
             {
-                if (_connectTask.IsCompleted)
+                if (_connectFailed || _socket.Poll(0, SelectMode.SelectError))
                 {
-                    if (_connectTask.IsFaulted)
-                    {
-                        Release();
-                        return;
-                    }
-
+                    Release();
+                }
+                else if (_socket.Poll(0, SelectMode.SelectWrite))
+                {
                     _isConnected = true;
                     if (OnSocketAvailable != null)
                     {
