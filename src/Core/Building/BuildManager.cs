@@ -27,8 +27,7 @@ namespace Core.Building
 
         public static void SaveBuilds()
         {
-            List<BuildContainer> containers = UnitySharedLogic.Instance.SharedLogic.Get<BuildModule>().GetContainers();
-            containers.Clear();
+            List<BuildContainer> containers = new List<BuildContainer>();
             foreach (BuildUnit unit in Object.FindObjectsOfType<BuildUnit>())
             {
                 containers.Add(unit.GetContainer());
@@ -37,6 +36,7 @@ namespace Core.Building
             {
                 containers.Add(furniture.GetContainer());
             }
+            UnitySharedLogic.Instance.SharedLogic.Get<BuildModule>().SetContainers(containers);
         }
 
         /// <summary>
