@@ -43,7 +43,8 @@ namespace CustomInput
 
         public void OnDrag(PointerEventData eventData)
         {
-            Vector3 offset = Vector3.ClampMagnitude((Vector3) eventData.position - transform.position, _radius);
+            Vector3 offset = (Vector3) eventData.position - transform.position;
+            if (offset.magnitude > _radius) offset = offset.normalized * _radius;
             if (_knob != null) _knob.position = transform.position + offset;
             _horizontal.SetAxisValue(offset.x / _radius);
             _vertical.SetAxisValue(offset.y / _radius);
