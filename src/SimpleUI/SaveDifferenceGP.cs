@@ -1,14 +1,16 @@
+using System.IO;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
 using SharedLogic.Core;
+using UnityEngine;
 
 namespace SimpleUI
 {
     /// <summary>
     /// After a social sign-in or sign-out finds a save on the account: shows the level of the
     /// current save and of the account's, and lets the player keep one. Keeping the current one
-    /// turns saving back on and uploads it to the account; taking the account's reloads the game,
-    /// which then loads it.
+    /// turns saving back on and uploads it to the account; taking the account's drops the local
+    /// delta of the current one and reloads the game, which then loads the account's.
     /// </summary>
     public static class SaveDifferenceGP
     {
@@ -26,7 +28,11 @@ namespace SimpleUI
                     UnitySharedLogic.Instance.Save();
                 },
                 GameLocalization.Localize("save_difference_take_account"),
-                global::Core.SceneLoader.FullReload);
+                () =>
+                {
+                    File.Delete(Path.Combine(Application.persistentDataPath, "localData.d"));
+                    global::Core.SceneLoader.FullReload();
+                });
         }
     }
 }

@@ -59,6 +59,7 @@ namespace ConcreteSharedLogic.src
 
                 try
                 {
+                    SetServerIpAndPort();
                     _network = new NetworkManager();
                 }
                 catch (Exception)
@@ -278,6 +279,8 @@ namespace ConcreteSharedLogic.src
         {
             Debug.Log("StartRegistration");
             CanSave = false;
+            // The reply may name another account, which has not got this state yet.
+            _lastSendedHash = 0;
 
             CmdRequest cmd = new CmdRequest();
             string deviceUid = SystemInfo.deviceUniqueIdentifier;
