@@ -37,7 +37,7 @@ public class FPTargetFinder : MonoBehaviour
                 Vector3 direction = candidate.position - transform.position;
                 float distance = direction.magnitude;
                 direction.y = 0f;
-                if (distance > bestDistance || Vector3.Angle(transform.forward, direction) > _findAngle) continue;
+                if (distance > bestDistance || Vector3.Dot(transform.forward, direction.normalized) < Mathf.Cos(_findAngle * Mathf.Deg2Rad)) continue;
                 best = candidate;
                 bestDistance = distance;
             }
