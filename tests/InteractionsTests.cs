@@ -289,6 +289,7 @@ public class InteractionsTests : EngineTest
         var trader = Thing(new Vector3(0f, 0f, 2f), typeof(TraderInteraction));
         Press("Interact");
         Assert.True(global::SimpleUI.SimpleUI.Instance.Get<InventoryView>().gameObject.activeSelf);
+        Assert.Equal(InventoryViewContext.Trade, global::SimpleUI.SimpleUI.Instance.Get<InventoryView>().CurrentContext);
         UnityEngine.Object.Destroy(trader);
 
         var lever = Thing(new Vector3(0f, 0f, 2.5f), typeof(UseEventInteraction));

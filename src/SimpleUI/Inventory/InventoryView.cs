@@ -12,7 +12,7 @@ namespace SimpleUI.Inventory
     /// <summary>
     /// The inventory window, shown for the player's own page, a container or a trader.
     /// </summary>
-    public class InventoryView : MonoBehaviour
+    public partial class InventoryView : MonoBehaviour
     {
         private InventoryViewContext _context;
 
