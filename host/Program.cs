@@ -2,13 +2,16 @@
 // stand-in servers, builds the objects that the game's scenes hold (the scenes themselves are not
 // written), registers the prefabs that Resources.Load hands out, and runs frames until the game
 // quits or the number of frames given on the command line has run. As the player's hand, it
-// presses the privacy dialog's Accept and closes the promo banner after a while.
+// presses the privacy dialog's Accept, closes the promo banner after a while and walks to the
+// tutorial's chest.
 using System;
 using System.IO;
 using ConcreteSharedLogic.src;
 using Core.PrivacyPolicy;
+using CustomInput;
 using GALMEZA.CrossPromo;
 using GALMEZA.CrossPromo.UI;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -49,7 +52,18 @@ namespace Host
                     System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
                 }
             }
-            Debug.Log(EngineHost.QuitRequested ? "[host] the game quit" : $"[host] {frames} frames run");
+            if (!EngineHost.QuitRequested)
+            {
+                // The player leaves the app: the game saves on pause, and a second's frames let the upload go out.
+                Debug.Log($"[host] {frames} frames run; the app goes to the background");
+                EngineHost.ApplicationPause(true);
+                for (var frame = 0; frame < 30; frame++)
+                {
+                    EngineHost.Frame(FrameTime);
+                    System.Threading.Thread.Sleep(TimeSpan.FromSeconds(FrameTime));
+                }
+            }
+            Debug.Log(EngineHost.QuitRequested ? "[host] the game quit" : "[host] done");
             return 0;
         }
 
@@ -91,9 +105,21 @@ namespace Host
 
         private static float _bannerShownAt = -1;
 
+        // The player pushes the joystick forward while the tutorial asks them to walk to the chest.
+        private static void WalkWhenAsked()
+        {
+            if (UnityEngine.Object.FindObjectOfType<Tutorial.TutorialManager>() == null || !UnitySharedLogic.Instance.IsInitialized)
+            {
+                return;
+            }
+            var step = UnitySharedLogic.Instance.SharedLogic.Get<TutorialModule>().GetCurrentStep();
+            CustomAxis.AllAxis["Vertical"].SetAxisValue(step <= TutorialStep.MoveControlToChest ? 1 : 0);
+        }
+
         // The player: accepts the privacy policy when asked, closes the banner after three seconds.
         private static void PlayerHand()
         {
+            WalkWhenAsked();
             var privacy = UnityEngine.Object.FindObjectOfType<PrivacyPolicyController>();
             if (privacy != null && Time.time > 1f)
             {

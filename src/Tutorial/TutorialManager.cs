@@ -82,6 +82,7 @@ namespace Tutorial
                 return;
             }
 
+            Debug.Log("Tutorial step " + step);
             Module.SetCurrentStep(step);
             _currentStep = step;
             if (_currentState != null)
