@@ -105,7 +105,9 @@ public class TutorialTests : EngineTest
             }
             else
             {
-                control.AddComponent<CustomButton>();
+                control.SetActive(false);
+                Set(control.AddComponent<CustomButton>(), "_buttonName", name);
+                control.SetActive(true);
             }
             controls.Add(control);
         }
@@ -207,8 +209,7 @@ public class TutorialTests : EngineTest
 
     public static IEnumerable<object[]> Steps()
     {
-        Action<TutorialTests> showDoll = t => Views.Instance.GetOrCreate<InventoryView>().Show(InventoryViewContext.PlayerDoll);
-        Action<TutorialTests> showCraft = t => Views.Instance.Show<CraftView>();
+        Action<TutorialTests> showCraft = t => Click(t._buttons.GetButtonObj("Craft").transform);
         Action<TutorialTests> closeCraft = t => Click(Views.Instance.Get<CraftView>().GetCloseButtonRect());
         yield return Case(TutorialStep.OpenInvetory, t =>
         {
@@ -216,7 +217,7 @@ public class TutorialTests : EngineTest
             EngineHost.Frame();
             Assert.Equal(TutorialStep.OpenInvetory, Step);
             Views.Instance.Hide<InventoryView>();
-            showDoll(t);
+            Click(t._buttons.GetButtonObj("Inventory").transform);
         }, TutorialStep.ItemsEquiping);
         yield return Case(TutorialStep.CloseInventory,
             t => Click(Views.Instance.Get<InventoryView>().GetCloseBtnRect()), TutorialStep.ResourceCollection);
@@ -237,7 +238,10 @@ public class TutorialTests : EngineTest
             Click(ShownDialog.transform.Find("ConfirmButton"));
             Click(ShownDialog.transform.Find("BackButton"));
             Assert.True(mob.GetComponent<HumanoidTutorInput>().IsActive);
-            mob.Health = 0;
+            t._player.transform.position = mob.transform.position + Vector3.back;
+            EngineHost.PointerDown(CustomButton.AllButtons1["Attack"].gameObject);
+            Assert.True(EngineHost.RunUntil(() => mob.Health <= 0, 150));
+            EngineHost.PointerUp(CustomButton.AllButtons1["Attack"].gameObject);
         }, TutorialStep.OpenPirateContainer);
         yield return Case(TutorialStep.OpenPirateContainer, t =>
         {
@@ -264,7 +268,9 @@ public class TutorialTests : EngineTest
 
     private void BuildFour(int builds = 4)
     {
-        _shower.SetBuildingUIState(BuildingUIState.Build);
+        // The step enables Build once the player stands on the place.
+        _buttons.EnableButton("Build");
+        Click(_buttons.GetButtonObj("Build").transform);
         var unit = Obj("Wall").AddComponent<BuildUnit>();
         for (var i = 0; i < builds; i++)
         {

@@ -9,7 +9,8 @@ namespace Core.Character.InputSpace
 {
     /// <summary>
     /// The player's hands: picks things up and swings the held tool while the use input or the
-    /// Attack button is held. A swing lands after _useTime seconds.
+    /// Attack button is held. A swing lands after _useTime seconds, on the selected tree and on
+    /// the tutorial's pirate within _hitDistance.
     /// </summary>
     public class FPCharacterAttacker : MonoBehaviour
     {
@@ -20,6 +21,8 @@ namespace Core.Character.InputSpace
 
         [SerializeField] private float _pickUpTime = 0.5f;
         [SerializeField] private float _useTime = 0.8f;
+        [SerializeField] private float _hitDistance = 3f;
+        [SerializeField] private float _damage = 25f;
 
         private bool _useInputs;
         private float _useTimer;
@@ -60,6 +63,8 @@ namespace Core.Character.InputSpace
         {
             ChopInteraction chop = AbstractInteraction.CurrentSelected as ChopInteraction;
             if (chop != null) chop.OnFinish();
+            foreach (TutorIslandMob mob in FindObjectsOfType<TutorIslandMob>())
+                if (Vector3.Distance(transform.position, mob.transform.position) < _hitDistance) mob.Health -= _damage;
         }
     }
 }

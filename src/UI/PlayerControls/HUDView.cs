@@ -1,10 +1,16 @@
+using Core.Building;
+using CustomInput;
+using SimpleUI.Craft;
+using SimpleUI.Inventory;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace UI.PlayerControls
 {
     /// <summary>
-    /// The in-game HUD. Notify shows a message with an optional icon for _noticeTime seconds.
+    /// The in-game HUD. Notify shows a message with an optional icon for _noticeTime seconds. Its
+    /// Inventory, Craft and Build buttons open the player's inventory, the craft view and the
+    /// closed build menu.
     /// </summary>
     public class HUDView : MonoBehaviour
     {
@@ -35,6 +41,20 @@ namespace UI.PlayerControls
             if (_noticeTimer <= 0f) return;
             _noticeTimer -= Time.deltaTime;
             if (_noticeTimer <= 0f) _notice.SetActive(false);
+        }
+
+        private void LateUpdate()
+        {
+            if (Clicked("Inventory")) global::SimpleUI.SimpleUI.Instance.GetOrCreate<InventoryView>().Show(InventoryViewContext.PlayerDoll);
+            if (Clicked("Craft")) global::SimpleUI.SimpleUI.Instance.Show<CraftView>();
+            BuildingShower shower = Clicked("Build") ? FindObjectOfType<BuildingShower>() : null;
+            if (shower != null && shower.GetBuildingUIState() == BuildingUIState.Hide) shower.SetBuildingUIState(BuildingUIState.Build);
+        }
+
+        private static bool Clicked(string button)
+        {
+            CustomButton input;
+            return CustomButton.AllButtons1.TryGetValue(button, out input) && input.GetButtonUp();
         }
     }
 }
