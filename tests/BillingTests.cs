@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -84,6 +85,33 @@ public class BillingTests : EngineTest
         Run(() => false, 5f);
         Assert.Equal(3, _results.Count);
         Assert.DoesNotContain("token-paid", SavedQueue);
+    }
+
+    [Fact]
+    public void ServerConfigPointsTheVerificatorAtItsBillingServer()
+    {
+        var root = Path.Combine(Application.persistentDataPath, "web");
+        Directory.CreateDirectory(root);
+        File.WriteAllText(Path.Combine(root, "RaftConfig"), "{\"Timers\": {\"VerifyPaymentTime\": 1, \"VerifyDelayPaymentTime\": 600, \"FirstMinuteVerifyTime\": 2}, " +
+            "\"Servers\": {\"Billings\": {\"JsonDict\": {\"Primary\": {\"IPAdress\": \"127.0.0.1\", \"Port\": " + _server.Port + "}}}}}");
+        var web = new WebServer(root);
+        web.Start(0);
+        Environment.SetEnvironmentVariable("VERIFY_CONFIG_URL", "http://127.0.0.1:" + web.Port + "/RaftConfig");
+        try
+        {
+            var verificator = new GameObject("Billing").AddComponent<BillingVerificator>();
+            verificator.OnVerificationResult += (result, data) => _results.Add(new KeyValuePair<VerificationResult, IPurchaseData>(result, data));
+            verificator.WritePurchaseData(Purchase("token-config"));
+            new GameObject("Verify").AddComponent<Verify>();
+
+            Assert.True(Run(() => _results.Count == 1, 4f));
+            Assert.Equal(VerificationResult.TryAgain, _results[0].Key);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("VERIFY_CONFIG_URL", null);
+            web.Stop();
+        }
     }
 
     [Fact]

@@ -46,6 +46,7 @@ namespace GALMEZA.Billing.Verification
         private void OnEnable()
         {
             DeserializeMessageQueue();
+            Verify.OnJsonLoaded += OnServersLoaded;
 
             _socketWrapper.OnDataReceived += OnDataReceivedHandler;
             _socketWrapper.OnSocketAvailable += OnSocketAvailableHandler;
@@ -55,6 +56,7 @@ namespace GALMEZA.Billing.Verification
         private void OnDisable()
         {
             SerializeMessageQueue();
+            Verify.OnJsonLoaded -= OnServersLoaded;
 
             _socketWrapper.OnDataReceived -= OnDataReceivedHandler;
             _socketWrapper.OnSocketAvailable -= OnSocketAvailableHandler;
@@ -112,6 +114,17 @@ namespace GALMEZA.Billing.Verification
             if (_socketWrapper.IsBusy)
             {
                 _socketWrapper.CloseSocket();
+            }
+        }
+
+        // The server config names the billing server and the verification timers.
+        private void OnServersLoaded(bool isLoaded)
+        {
+            if (isLoaded)
+            {
+                var timers = Verify.Instance.Timers;
+                var server = Verify.Instance.PrimaryBillingServer;
+                Setup(_applicationID, new VerificationTimers(timers.VerifyPaymentTime, timers.VerifyDelayPaymentTime, timers.FirstMinuteVerifyTime), new ConnectionInfo(server.IPAdress, server.Port));
             }
         }
 
