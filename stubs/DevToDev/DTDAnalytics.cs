@@ -8,11 +8,6 @@ namespace DevToDev.Analytics
 {
     public static class DTDAnalytics
     {
-        public static void CustomEvent(string eventName)
-        {
-            CustomEvent(eventName, null);
-        }
-
         public static void CustomEvent(string eventName, DTDCustomEventParameters parameters)
         {
             Debug.Log("[DevToDev] event " + eventName + (parameters == null ? string.Empty : " " + parameters));

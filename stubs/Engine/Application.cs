@@ -8,34 +8,9 @@ using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
-    }
-
-    public enum NetworkReachability
-    {
-        NotReachable = 0,
-        ReachableViaCarrierDataNetwork = 1,
-        ReachableViaLocalAreaNetwork = 2
-    }
-
     public static partial class Application
     {
         public static string persistentDataPath => EngineHost.s_dataPath;
-        public static string version => EngineHost.AppVersion;
-        public static string identifier => EngineHost.AppIdentifier;
-        public static RuntimePlatform platform => EngineHost.Platform;
-        public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static NetworkReachability internetReachability => EngineHost.Reachability;
 
         public static void Quit()
         {
@@ -85,15 +60,8 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
         public static void SetString(string key, string value) => Set(key, "s" + value);
         public static void SetInt(string key, int value) => Set(key, "i" + value.ToString(CultureInfo.InvariantCulture));
-        public static void SetFloat(string key, float value) => Set(key, "f" + value.ToString("R", CultureInfo.InvariantCulture));
 
         public static string GetString(string key, string defaultValue = "")
         {
@@ -104,12 +72,6 @@ namespace UnityEngine
         {
             var v = Get(key, 'i');
             return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture);
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            var v = Get(key, 'f');
-            return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture);
         }
 
         public static void Save()
@@ -150,19 +112,10 @@ namespace UnityEngine
 
     public static partial class Debug
     {
-        public static bool isDebugBuild => true;
-
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
         public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogWarning(object message, Object context) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
-        public static void LogError(object message, Object context) => Write("Error: ", message);
         public static void LogException(Exception exception) => Write("Exception: ", exception);
-        public static void LogException(Exception exception, Object context) => Write("Exception: ", exception);
-        public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => Write("Warning: ", string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Write("Error: ", string.Format(format, args));
 
         private static void Write(string prefix, object message)
         {

@@ -15,11 +15,6 @@ namespace UnityEngine
             return Load(path, typeof(T)) as T;
         }
 
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             path = path.Replace('\\', '/').Trim('/');
@@ -75,21 +70,10 @@ namespace UnityEngine
     {
         private readonly byte[] _bytes;
 
-        public TextAsset() : this("")
-        {
-        }
-
-        public TextAsset(string text)
-        {
-            _bytes = Encoding.UTF8.GetBytes(text);
-        }
-
         internal TextAsset(byte[] bytes)
         {
             _bytes = bytes;
         }
-
-        public byte[] bytes => (byte[])_bytes.Clone();
 
         public string text
         {
@@ -150,10 +134,6 @@ namespace UnityEngine
         public byte[] EncodeToPNG()
         {
             return (byte[])(_png ?? BlankPng(Math.Max(1, _width), Math.Max(1, _height))).Clone();
-        }
-
-        public void Apply()
-        {
         }
 
         private static int ReadInt(byte[] data, int offset)

@@ -9,44 +9,17 @@ namespace UnityEngine
     public partial class Camera : Behaviour
     {
         public static Camera[] allCameras => Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
-        public static Camera main => allCameras.FirstOrDefault(c => c.CompareTag("MainCamera"));
     }
 
     public enum HumanBodyBones
     {
-        Hips = 0,
-        LeftUpperLeg = 1,
-        RightUpperLeg = 2,
-        LeftLowerLeg = 3,
-        RightLowerLeg = 4,
-        LeftFoot = 5,
-        RightFoot = 6,
-        Spine = 7,
-        Chest = 8,
-        Neck = 9,
-        Head = 10,
-        LeftShoulder = 11,
-        RightShoulder = 12,
-        LeftUpperArm = 13,
-        RightUpperArm = 14,
-        LeftLowerArm = 15,
-        RightLowerArm = 16,
-        LeftHand = 17,
-        RightHand = 18
+        Head = 10
     }
 
-    // No animation runs: no state carries a tag or a name.
+    // No animation runs: no state carries a tag.
     public partial struct AnimatorStateInfo
     {
-        public float normalizedTime => 0f;
-        public float length => 0f;
-
         public bool IsTag(string tag)
-        {
-            return false;
-        }
-
-        public bool IsName(string name)
         {
             return false;
         }
@@ -54,9 +27,6 @@ namespace UnityEngine
 
     public partial class Animator : Behaviour
     {
-        [NonSerialized] internal Dictionary<HumanBodyBones, Transform> _bones = new Dictionary<HumanBodyBones, Transform>();
-        [NonSerialized] private Dictionary<string, object> _parameters = new Dictionary<string, object>();
-
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             return new AnimatorStateInfo();
@@ -67,20 +37,11 @@ namespace UnityEngine
             return new AnimatorStateInfo();
         }
 
-        // Null unless the host set one with EngineHost.SetBoneTransform.
+        // Null, as for an animator without a humanoid avatar.
         public Transform GetBoneTransform(HumanBodyBones humanBoneId)
         {
-            return _bones.TryGetValue(humanBoneId, out var t) ? t : null;
+            return null;
         }
-
-        public void SetTrigger(string name) => _parameters[name] = true;
-        public void ResetTrigger(string name) => _parameters[name] = false;
-        public void SetBool(string name, bool value) => _parameters[name] = value;
-        public void SetFloat(string name, float value) => _parameters[name] = value;
-        public void SetInteger(string name, int value) => _parameters[name] = value;
-        public bool GetBool(string name) => _parameters.TryGetValue(name, out var v) && v is bool b && b;
-        public float GetFloat(string name) => _parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
-        public int GetInteger(string name) => _parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
     }
 
     public partial class AudioClip : Object
@@ -120,12 +81,6 @@ namespace UnityEngine
             _playEnd = Time.time + (clip ? clip.length : 0f);
         }
 
-        public void Stop()
-        {
-            _playing = false;
-            _oneShotEnd = -1f;
-        }
-
         public void PlayOneShot(AudioClip clip)
         {
             PlayOneShot(clip, 1f);
@@ -149,43 +104,21 @@ namespace UnityEngine
     {
         [NonSerialized] private Dictionary<string, object> _properties = new Dictionary<string, object>();
 
-        public Material(Material source)
-        {
-            _name = source._name;
-            _properties = new Dictionary<string, object>(source._properties);
-        }
-
         internal Material()
         {
         }
 
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
-
         public void SetColor(string name, Color value) => _properties[name] = value;
         public Color GetColor(string name) => _properties.TryGetValue(name, out var v) && v is Color c ? c : Color.clear;
-        public void SetFloat(string name, float value) => _properties[name] = value;
-        public float GetFloat(string name) => _properties.TryGetValue(name, out var v) && v is float f ? f : 0f;
     }
 
     public partial class Renderer : Component
     {
         [NonSerialized] private Material _material;
 
-        public bool enabled { get; set; } = true;
-
         public Material material
         {
             get { return _material ?? (_material = new Material { _name = name + " (Instance)" }); }
-            set { _material = value; }
-        }
-
-        public Material sharedMaterial
-        {
-            get { return material; }
             set { _material = value; }
         }
     }

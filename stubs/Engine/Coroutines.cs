@@ -11,17 +11,12 @@ namespace UnityEngine
         internal static float s_time;
         internal static float s_deltaTime;
         internal static float s_unscaledTime;
-        internal static float s_unscaledDeltaTime;
         internal static float s_timeScale = 1f;
-        internal static float s_levelLoadTime;
         internal static int s_frameCount;
 
         public static float time => s_time;
         public static float deltaTime => s_deltaTime;
-        public static float unscaledTime => s_unscaledTime;
-        public static float unscaledDeltaTime => s_unscaledDeltaTime;
         public static float realtimeSinceStartup => s_unscaledTime;
-        public static float timeSinceLevelLoad => s_time - s_levelLoadTime;
         public static int frameCount => s_frameCount;
 
         public static float timeScale
@@ -33,7 +28,6 @@ namespace UnityEngine
         internal static void Advance(float dt)
         {
             s_frameCount++;
-            s_unscaledDeltaTime = dt;
             s_unscaledTime += dt;
             s_deltaTime = dt * s_timeScale;
             s_time += s_deltaTime;
@@ -41,7 +35,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            s_time = s_deltaTime = s_unscaledTime = s_unscaledDeltaTime = s_levelLoadTime = 0f;
+            s_time = s_deltaTime = s_unscaledTime = 0f;
             s_timeScale = 1f;
             s_frameCount = 0;
         }
@@ -105,38 +99,11 @@ namespace UnityEngine
         }
     }
 
-    public sealed partial class WaitUntil : CustomYieldInstruction
+    public abstract partial class AsyncOperation : YieldInstruction
     {
-        private readonly Func<bool> _predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting => !_predicate();
-    }
-
-    public partial class AsyncOperation : YieldInstruction
-    {
-        [NonSerialized] internal bool _done;
-
         public bool isDone => IsDone();
-        public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
 
-        public event Action<AsyncOperation> completed;
-
-        internal virtual bool IsDone()
-        {
-            return _done;
-        }
-
-        internal void Complete()
-        {
-            _done = true;
-            completed?.Invoke(this);
-        }
+        internal abstract bool IsDone();
     }
 
     // A running coroutine: a stack of enumerators (a yielded IEnumerator runs to its end before its caller resumes).

@@ -17,7 +17,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> s_objects = new List<GameObject>();
         internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
         internal static readonly Dictionary<string, Object> s_assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
-        internal static readonly List<(string name, AsyncOperation operation)> s_sceneQueue = new List<(string, AsyncOperation)>();
+        internal static readonly List<string> s_sceneQueue = new List<string>();
         private static readonly List<(Object target, float time)> s_destroyQueue = new List<(Object, float)>();
         private static readonly Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
         private static readonly List<Task> s_web = new List<Task>();
@@ -35,7 +35,7 @@ namespace UnityEngine
             Directory.CreateDirectory(s_dataPath);
         }
 
-        // Layer names, index = layer. LayerMask.GetMask/NameToLayer/LayerToName read them.
+        // Layer names, index = layer. LayerMask.GetMask/NameToLayer read them.
         public static readonly string[] LayerNames =
         {
             "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "Island", "Player",
@@ -45,10 +45,6 @@ namespace UnityEngine
         public static bool QuitRequested { get; private set; }
         public static List<string> OpenedUrls { get; } = new List<string>();
         public static List<string> LogLines { get; } = new List<string>();
-        public static string AppVersion { get; set; } = "1.0";
-        public static string AppIdentifier { get; set; } = "com.example.raft";
-        public static RuntimePlatform Platform { get; set; } = RuntimePlatform.Android;
-        public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         // One frame: Start for new behaviours, Update, the coroutines, LateUpdate, then deferred destroys and scene loads.
         public static void Frame(float dt = 1f / 30f)
@@ -84,7 +80,7 @@ namespace UnityEngine
             foreach (var load in s_sceneQueue.ToArray())
             {
                 s_sceneQueue.Remove(load);
-                LoadScene(load.name, load.operation);
+                LoadScene(load);
             }
         }
 
@@ -140,9 +136,6 @@ namespace UnityEngine
             {
                 LogLines.Clear();
             }
-            AppVersion = "1.0";
-            Platform = RuntimePlatform.Android;
-            Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Social.Active = new Social.StandInPlatform();
             SignOutSocial();
             EventSystem.current = null;
@@ -209,10 +202,9 @@ namespace UnityEngine
             return Pointer<IPointerClickHandler>(target, (h, e) => h.OnPointerClick(e));
         }
 
-        public static void SignInSocial(string id, string userName = null)
+        public static void SignInSocial(string id)
         {
             Social.s_user._id = id;
-            Social.s_user._userName = userName ?? id;
         }
 
         public static void SignOutSocial()
@@ -224,11 +216,6 @@ namespace UnityEngine
         public static void ApplicationPause(bool paused)
         {
             Send("OnApplicationPause", paused);
-        }
-
-        public static void SetBoneTransform(Animator animator, HumanBodyBones bone, Transform transform)
-        {
-            animator._bones[bone] = transform;
         }
 
         internal static void Quit()
@@ -392,7 +379,7 @@ namespace UnityEngine
             b.StopAllCoroutines();
         }
 
-        private static void LoadScene(string name, AsyncOperation operation)
+        private static void LoadScene(string name)
         {
             foreach (var go in s_objects.ToArray())
             {
@@ -402,7 +389,6 @@ namespace UnityEngine
                 }
             }
             s_sceneName = name;
-            Time.s_levelLoadTime = Time.time;
             if (s_scenes.TryGetValue(name, out var build))
             {
                 build();
@@ -411,7 +397,6 @@ namespace UnityEngine
             {
                 Debug.Log("Scene '" + name + "' has no builder registered; it loads empty");
             }
-            operation?.Complete();
             SceneManager.RaiseLoaded(SceneManager.GetActiveScene());
         }
     }

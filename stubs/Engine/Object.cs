@@ -31,11 +31,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID()
-        {
-            return _id;
-        }
-
         public static bool operator ==(Object a, Object b)
         {
             bool aNull = (object)a == null || a._destroyed;
@@ -93,14 +88,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj)
-            {
-                EngineHost.DestroyNow(obj);
-            }
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -110,34 +97,14 @@ namespace UnityEngine
             }
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return EngineHost.Clone(original, null, true, null, null);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)EngineHost.Clone(original, null, true, null, null);
+            return (T)EngineHost.Clone(original, null, true);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return (T)EngineHost.Clone(original, parent, false, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)EngineHost.Clone(original, parent, worldPositionStays, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)EngineHost.Clone(original, null, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)EngineHost.Clone(original, parent, true, position, rotation);
+            return (T)EngineHost.Clone(original, parent, false);
         }
 
         public static T FindObjectOfType<T>() where T : Object
@@ -182,10 +149,6 @@ namespace UnityEngine
         [NonSerialized] internal bool _prefab;
         [NonSerialized] internal bool _dontDestroyOnLoad;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, new Type[0])
         {
         }
@@ -204,7 +167,6 @@ namespace UnityEngine
         }
 
         public Transform transform => _transform;
-        public GameObject gameObject => this;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public bool activeSelf => _activeSelf;
@@ -250,12 +212,9 @@ namespace UnityEngine
             }
             foreach (RequireComponent required in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var type in new[] { required.m_Type0, required.m_Type1, required.m_Type2 })
+                if (GetComponent(required.m_Type0) == null)
                 {
-                    if (type != null && GetComponent(type) == null)
-                    {
-                        AddComponent(type);
-                    }
+                    AddComponent(required.m_Type0);
                 }
             }
             var component = AddRaw(componentType);
@@ -311,17 +270,6 @@ namespace UnityEngine
             return _components.FirstOrDefault(type.IsInstanceOfType);
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return _components.OfType<T>().ToArray();
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
@@ -364,19 +312,9 @@ namespace UnityEngine
             return default(T);
         }
 
-        public static GameObject Find(string name)
-        {
-            return EngineHost.s_objects.FirstOrDefault(go => go.activeInHierarchy && go.name == name);
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return FindGameObjectsWithTag(tag).FirstOrDefault();
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)
@@ -392,35 +330,9 @@ namespace UnityEngine
         public GameObject gameObject => _gameObject;
         public Transform transform => _gameObject?._transform;
 
-        public string tag
-        {
-            get { return _gameObject.tag; }
-            set { _gameObject.tag = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return _gameObject.CompareTag(tag);
-        }
-
         public T GetComponent<T>()
         {
             return _gameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return _gameObject.GetComponent(type);
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            return _gameObject.TryGetComponent(out component);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return _gameObject.GetComponents<T>();
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
@@ -493,14 +405,6 @@ namespace UnityEngine
                 {
                     c._finished = true;
                 }
-            }
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine._owner == this)
-            {
-                routine._finished = true;
             }
         }
 

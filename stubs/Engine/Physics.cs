@@ -33,12 +33,6 @@ namespace UnityEngine
     {
         private int _mask;
 
-        public int value
-        {
-            get { return _mask; }
-            set { _mask = value; }
-        }
-
         public static implicit operator int(LayerMask mask)
         {
             return mask._mask;
@@ -47,11 +41,6 @@ namespace UnityEngine
         public static implicit operator LayerMask(int intVal)
         {
             return new LayerMask { _mask = intVal };
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < 32 ? EngineHost.LayerNames[layer] ?? "" : "";
         }
 
         public static int NameToLayer(string layerName)
@@ -76,7 +65,6 @@ namespace UnityEngine
 
     public static partial class Physics
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;
         public const int AllLayers = -1;
 

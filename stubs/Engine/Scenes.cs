@@ -6,8 +6,7 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single = 0,
-        Additive = 1
+        Single = 0
     }
 
     public partial struct Scene
@@ -15,12 +14,6 @@ namespace UnityEngine.SceneManagement
         internal string _name;
 
         public string name => _name;
-        public bool isLoaded => _name != null;
-
-        public bool IsValid()
-        {
-            return _name != null;
-        }
     }
 
     public static partial class SceneManager
@@ -35,14 +28,7 @@ namespace UnityEngine.SceneManagement
         // Takes effect at the end of the current frame, as in Unity.
         public static void LoadScene(string sceneName)
         {
-            EngineHost.s_sceneQueue.Add((sceneName, null));
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            var operation = new AsyncOperation();
-            EngineHost.s_sceneQueue.Add((sceneName, operation));
-            return operation;
+            EngineHost.s_sceneQueue.Add(sceneName);
         }
 
         internal static void RaiseLoaded(Scene scene)

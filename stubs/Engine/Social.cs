@@ -7,16 +7,13 @@ namespace UnityEngine.SocialPlatforms
 {
     public interface IUserProfile
     {
-        string userName { get; }
         string id { get; }
     }
 
     public interface ILocalUser : IUserProfile
     {
         bool authenticated { get; }
-        bool underage { get; }
         void Authenticate(Action<bool> callback);
-        void Authenticate(Action<bool, string> callback);
     }
 
     public interface ISocialPlatform
@@ -42,21 +39,13 @@ namespace UnityEngine
         internal sealed class StandInUser : ILocalUser
         {
             internal string _id;
-            internal string _userName;
 
             public bool authenticated => _id != null;
-            public bool underage => false;
             public string id => _id ?? "0";
-            public string userName => _userName ?? "";
 
             public void Authenticate(Action<bool> callback)
             {
                 callback?.Invoke(authenticated);
-            }
-
-            public void Authenticate(Action<bool, string> callback)
-            {
-                callback?.Invoke(authenticated, authenticated ? null : "Not signed in");
             }
         }
     }

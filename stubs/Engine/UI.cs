@@ -20,7 +20,6 @@ namespace UnityEngine.Events
         [NonSerialized] private List<UnityAction> _calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => _calls.Add(call);
-        public void RemoveListener(UnityAction call) => _calls.RemoveAll(c => c == call);
         public void RemoveAllListeners() => _calls.Clear();
 
         public void Invoke()
@@ -39,7 +38,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) => _calls.Add(call);
         public void RemoveListener(UnityAction<T0> call) => _calls.RemoveAll(c => c == call);
-        public void RemoveAllListeners() => _calls.Clear();
 
         public void Invoke(T0 arg0)
         {
@@ -90,7 +88,6 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public GameObject pointerPress { get; set; }
     }
@@ -156,13 +153,11 @@ namespace UnityEngine.UI
 
     public partial class Graphic : MonoBehaviour
     {
-        public Color color { get; set; } = Color.white;
     }
 
     public partial class Image : Graphic
     {
         public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1f;
     }
 
     public partial class Text : Graphic

@@ -1,7 +1,6 @@
 // Stands in for the Unity engine's web requests (UnityEngine.Networking and WWW): each request goes through
 // HttpClient in the background and is polled through isDone; EngineHost.Frame gives pending requests time to finish.
 using System;
-using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -13,16 +12,7 @@ namespace UnityEngine.Networking
     public partial class UnityWebRequest : IDisposable
     {
         private static readonly HttpClient s_client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
-        private readonly Dictionary<string, string> _headers = new Dictionary<string, string>();
         private volatile bool _done;
-
-        public UnityWebRequest()
-        {
-        }
-
-        public UnityWebRequest(string url) : this(url, "GET")
-        {
-        }
 
         public UnityWebRequest(string url, string method)
         {
@@ -45,11 +35,6 @@ namespace UnityEngine.Networking
             return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() };
         }
 
-        public void SetRequestHeader(string name, string value)
-        {
-            _headers[name] = value;
-        }
-
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             EngineHost.TrackWeb(Task.Run(Send));
@@ -63,10 +48,6 @@ namespace UnityEngine.Networking
                 using (var request = new HttpRequestMessage(new HttpMethod(method), url))
                 using (var cancel = new CancellationTokenSource(timeout > 0 ? TimeSpan.FromSeconds(timeout) : TimeSpan.FromSeconds(100)))
                 {
-                    foreach (var header in _headers)
-                    {
-                        request.Headers.TryAddWithoutValidation(header.Key, header.Value);
-                    }
                     using (var response = await s_client.SendAsync(request, cancel.Token))
                     {
                         responseCode = (long)response.StatusCode;
@@ -132,10 +113,6 @@ namespace UnityEngine.Networking
         {
         }
 
-        public DownloadHandlerTexture(bool readable)
-        {
-        }
-
         public Texture2D texture
         {
             get
@@ -153,11 +130,6 @@ namespace UnityEngine.Networking
 
     public static partial class UnityWebRequestTexture
     {
-        public static UnityWebRequest GetTexture(string uri)
-        {
-            return GetTexture(uri, false);
-        }
-
         public static UnityWebRequest GetTexture(string uri, bool nonReadable)
         {
             return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerTexture() };
@@ -177,11 +149,9 @@ namespace UnityEngine
             _request.SendWebRequest();
         }
 
-        public string url => _request.url;
         public bool isDone => _request.isDone;
         public override bool keepWaiting => !isDone;
         public string error => isDone ? _request.error : null;
-        public byte[] bytes => isDone ? _request.downloadHandler.data ?? new byte[0] : new byte[0];
         public string text => isDone ? _request.downloadHandler.text ?? "" : "";
 
         public void Dispose()
