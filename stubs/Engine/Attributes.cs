@@ -1,5 +1,5 @@
-// Stands in for the Unity engine's script attributes. Only RequireComponent and SerializeField change behaviour
-// (AddComponent adds the required components; serialized fields are filled as Unity's serializer would).
+// Stands in for the Unity engine's script attributes. Only SerializeField changes behaviour (serialized fields are
+// filled as Unity's serializer would).
 using System;
 
 namespace UnityEngine
@@ -17,17 +17,6 @@ namespace UnityEngine
         public ContextMenu(string itemName)
         {
             menuItem = itemName;
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
-    public sealed partial class RequireComponent : Attribute
-    {
-        public Type m_Type0;
-
-        public RequireComponent(Type requiredComponent)
-        {
-            m_Type0 = requiredComponent;
         }
     }
 }

@@ -180,11 +180,6 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
-        }
-
         public void SetActive(bool value)
         {
             if (_activeSelf == value)
@@ -209,13 +204,6 @@ namespace UnityEngine
                     ReplaceTransform((Transform)Activator.CreateInstance(componentType, true));
                 }
                 return _transform;
-            }
-            foreach (RequireComponent required in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                if (GetComponent(required.m_Type0) == null)
-                {
-                    AddComponent(required.m_Type0);
-                }
             }
             var component = AddRaw(componentType);
             EngineHost.InitSerializedFields(component, 0);
