@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Newtonsoft.Json;
-using UnityEngine;
 
 /// <summary>
 /// The game's texts by key, from the Resources table "Localization" (a JSON object of key to
@@ -14,10 +12,7 @@ public static class GameLocalization
     {
         if (_texts == null)
         {
-            var table = Resources.Load<TextAsset>("Localization");
-            _texts = table != null
-                ? JsonConvert.DeserializeObject<Dictionary<string, string>>(table.text)
-                : new Dictionary<string, string>();
+            _texts = "Localization".GetData<Dictionary<string, string>>() ?? new Dictionary<string, string>();
         }
 
         string text;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace ConcreteSharedLogic.src.Items
@@ -19,7 +18,7 @@ namespace ConcreteSharedLogic.src.Items
             get
             {
                 if (_all == null)
-                    _all = Load(UnityEngine.Resources.Load<UnityEngine.TextAsset>("Definitions").text);
+                    _all = Load("Definitions".GetData<Dictionary<string, JArray>>());
                 return _all;
             }
         }
@@ -36,10 +35,10 @@ namespace ConcreteSharedLogic.src.Items
             return GetAll<T>().Find(x => x.Id == id);
         }
 
-        private static List<object> Load(string json)
+        private static List<object> Load(Dictionary<string, JArray> definitions)
         {
             var result = new List<object>();
-            foreach (var pair in JsonConvert.DeserializeObject<Dictionary<string, JArray>>(json))
+            foreach (var pair in definitions)
             {
                 var type = typeof(Definitions).Assembly.GetType(typeof(Definitions).Namespace + "." + pair.Key, true);
                 result.AddRange(pair.Value.Select(x => x.ToObject(type)));
