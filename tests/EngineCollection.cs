@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -21,5 +22,20 @@ public abstract class EngineTest : IDisposable
     public virtual void Dispose()
     {
         EngineHost.Reset();
+    }
+
+    // Sets a serialized field, as the scene's serializer would; the field may be private or in a base class.
+    protected static T Set<T>(T target, string field, object value)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (f != null)
+            {
+                f.SetValue(target, value);
+                return target;
+            }
+        }
+        throw new MissingFieldException(field);
     }
 }

@@ -67,20 +67,6 @@ public class InteractionsTests : EngineTest
         return go;
     }
 
-    private static T Set<T>(T target, string field, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return target;
-            }
-        }
-        throw new MissingFieldException(field);
-    }
-
     private static object Get(object target, string field)
     {
         return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using ConcreteSharedLogic.src;
 using Core.Building;
 using Core.Character.AI;
@@ -50,12 +49,6 @@ public class TutorialTests : EngineTest
 
     private static TutorialModule Module => UnitySharedLogic.Instance.SharedLogic.Get<TutorialModule>();
     private static TutorialStep Step => Module.GetCurrentStep();
-
-    private static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-            .SetValue(target, value);
-    }
 
     private static GameObject Obj(string name, Vector3 position = default(Vector3), Transform parent = null)
     {
