@@ -96,7 +96,7 @@ namespace Host
             new GameObject("SceneLoader").AddComponent<Core.SceneLoader>();
         }
 
-        public static T Child<T>(Component parent, string name) where T : Component
+        private static T Child<T>(Component parent, string name) where T : Component
         {
             var child = new GameObject(name);
             child.transform.SetParent(parent.transform);
