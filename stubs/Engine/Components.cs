@@ -38,9 +38,10 @@ namespace UnityEngine
         }
 
         // Null, as for an animator without a humanoid avatar.
+        // The avatar's bone is the child named after it ("Head"), null when there is none.
         public Transform GetBoneTransform(HumanBodyBones humanBoneId)
         {
-            return null;
+            return transform.Find(humanBoneId.ToString());
         }
     }
 

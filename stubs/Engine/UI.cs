@@ -14,10 +14,18 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
+    // Listeners wired before an object is cloned stay on the clone, as the inspector's persistent calls do.
+    internal interface IPersistentCalls
+    {
+        void CopyCallsTo(object clone);
+    }
+
     [Serializable]
-    public partial class UnityEvent
+    public partial class UnityEvent : IPersistentCalls
     {
         [NonSerialized] private List<UnityAction> _calls = new List<UnityAction>();
+
+        void IPersistentCalls.CopyCallsTo(object clone) => ((UnityEvent)clone)._calls.AddRange(_calls);
 
         public void AddListener(UnityAction call) => _calls.Add(call);
         public void RemoveAllListeners() => _calls.Clear();
@@ -32,9 +40,11 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public partial class UnityEvent<T0>
+    public partial class UnityEvent<T0> : IPersistentCalls
     {
         [NonSerialized] private List<UnityAction<T0>> _calls = new List<UnityAction<T0>>();
+
+        void IPersistentCalls.CopyCallsTo(object clone) => ((UnityEvent<T0>)clone)._calls.AddRange(_calls);
 
         public void AddListener(UnityAction<T0> call) => _calls.Add(call);
         public void RemoveListener(UnityAction<T0> call) => _calls.RemoveAll(c => c == call);
