@@ -1,5 +1,8 @@
 using System;
 using System.Reflection;
+using ConcreteSharedLogic.src;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using Tutorial;
 using UnityEngine;
 using Xunit;
 
@@ -37,5 +40,56 @@ public abstract class EngineTest : IDisposable
             }
         }
         throw new MissingFieldException(field);
+    }
+}
+
+// The game scene as the host builds it, from a save at the tutorial step given, and the player's hand on its controls.
+public abstract class GameSceneTest : EngineTest
+{
+    protected GameObject Player { get; private set; }
+
+    protected void StartScene(TutorialStep step, byte[] save = null)
+    {
+        Environment.SetEnvironmentVariable("VERIFY_CONFIG_URL", "http://127.0.0.1:9/RaftConfig");
+        UnitySharedLogic.Instance.SharedLogic = ConcreteSLCreater.CreateNewSharedLogic(save);
+        UnitySharedLogic.Instance.IsInitialized = true;
+        if (save == null)
+        {
+            UnitySharedLogic.Instance.SharedLogic.Get<TutorialModule>().SetCurrentStep(step);
+        }
+        Host.GameScene.RegisterPrefabs();
+        Host.GameScene.Build();
+        Player = GameObject.FindGameObjectWithTag("Player");
+        EngineHost.Frames(2);
+    }
+
+    protected static GameObject Control(string name) => UnityEngine.Object.FindObjectOfType<ButtonsManager>().GetButtonObj(name);
+
+    protected static void Press(string control, int frames = 2)
+    {
+        EngineHost.Click(Control(control));
+        EngineHost.Frames(frames);
+    }
+
+    protected static void Click(Component button)
+    {
+        EngineHost.Click(button.gameObject);
+        EngineHost.Frame();
+    }
+
+    // Pushes the joystick toward the place until the player stands within reach of it.
+    protected bool WalkTo(Vector3 place, float reach = 0.3f)
+    {
+        var done = EngineHost.RunUntil(() =>
+        {
+            var way = place - Player.transform.position;
+            way.y = 0;
+            var push = way.magnitude < reach ? Vector3.zero : way.normalized;
+            CustomInput.CustomAxis.AllAxis["Vertical"].SetAxisValue(Vector3.Dot(Player.transform.forward, push));
+            CustomInput.CustomAxis.AllAxis["Horizontal"].SetAxisValue(Vector3.Dot(Player.transform.right, push));
+            return push == Vector3.zero;
+        }, 600);
+        EngineHost.Frame();
+        return done;
     }
 }

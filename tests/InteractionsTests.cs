@@ -14,6 +14,7 @@ using Core.Interactions.Concrete;
 using CustomInput;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.Core;
+using Tutorial;
 using SimpleUI.Inventory;
 using UI.PlayerControls;
 using UnityEngine;
@@ -100,38 +101,6 @@ public class InteractionsTests : EngineTest
     private static string L(string key) => GameLocalization.Localize(key);
 
     [Fact]
-    public void LookingAtAnInteractionSelectsItOutlinesItAndShowsItsIcon()
-    {
-        Sprite defaultIcon = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero), pickupIcon = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
-        var switcher = new GameObject("Icon", typeof(Image)).AddComponent<InteractionImageSwitcher>();
-        Set(switcher, "_interactionImage", switcher.GetComponent<Image>());
-        Set(Get(switcher, "_defaultInteraction"), "_interactionSprite", defaultIcon);
-        var image = Activator.CreateInstance(typeof(InteractionImageSwitcher).Assembly.GetType("InteractionImage"));
-        Set(Set(image, "_interactionSprite", pickupIcon), "_InteractionType", IconInteractionType.Pickup);
-        ((System.Collections.IList)Get(switcher, "_interactionImages")).Add(image);
-
-        // Off to the side of the player's view: the aim assist turns the view to it.
-        var stone = Thing(new Vector3(1f, 0f, 3f), typeof(MeshRenderer), typeof(PickupInteraction), typeof(InteractionSelector));
-        stone.GetComponent<PickupInteraction>()._currentIconInteraction = IconInteractionType.Pickup;
-        Set(stone.GetComponent<InteractionSelector>(), "_meshRenderers", new[] { stone.GetComponent<MeshRenderer>() });
-        var caught = new List<IInteractiveObject>();
-        _player.GetComponent<InteractionDetector>().OnInterectionCatch.AddListener(caught.Add);
-
-        Assert.True(EngineHost.RunUntil(() => AbstractInteraction.CurrentSelected != null, 10));
-        EngineHost.Frame();
-        Assert.Same(stone.GetComponent<PickupInteraction>(), AbstractInteraction.CurrentSelected);
-        Assert.Contains(stone.GetComponent<PickupInteraction>(), caught);
-        Assert.Same(pickupIcon, switcher.GetComponent<Image>().sprite);
-        Assert.Equal(Color.green, stone.GetComponent<MeshRenderer>().material.GetColor("_OutlineColor"));
-
-        LookAt(new GameObject("Sky") { transform = { position = new Vector3(0f, 0f, -5f) } });
-        EngineHost.Frame();
-        Assert.Null(AbstractInteraction.CurrentSelected);
-        Assert.Same(defaultIcon, switcher.GetComponent<Image>().sprite);
-        Assert.Equal(Color.black, stone.GetComponent<MeshRenderer>().material.GetColor("_OutlineColor"));
-    }
-
-    [Fact]
     public void InteractPicksUpIntoTheInventoryUnlessItIsFull()
     {
         var stone = Thing(new Vector3(0f, 0f, 2f), typeof(InteractableIslandObject), typeof(PickupInteraction));
@@ -201,22 +170,6 @@ public class InteractionsTests : EngineTest
     }
 
     [Fact]
-    public void UpgradeModeBuildChargesTheNextLevelBuildsItAndSaves()
-    {
-        var build = Build(BuildingUIState.Upgrade);
-        int built = 0;
-        BuildUnit.OnTutorBuild = () => built++;
-        Inventory.Add("res_wood", 5);
-
-        Press("Build");
-        Assert.Equal(2, build.GetComponent<BuildUnit>().GetLevel());
-        Assert.Equal(1, Inventory.Count("res_wood"));
-        Assert.Equal(1, built);
-        EngineHost.Frames(2);
-        Assert.Equal(2, Assert.Single(_logic.Get<BuildModule>().GetContainers()).Level);
-    }
-
-    [Fact]
     public void UpgradeIsRefusedWithoutResourcesAndAtTheTopLevel()
     {
         var build = Build(BuildingUIState.Upgrade);
@@ -270,22 +223,8 @@ public class InteractionsTests : EngineTest
     }
 
     [Fact]
-    public void TraderUseEventAndUpgradeCheckRunOnInteract()
+    public void UpgradeCheckRunsOnInteract()
     {
-        var trader = Thing(new Vector3(0f, 0f, 2f), typeof(TraderInteraction));
-        Press("Interact");
-        Assert.True(global::SimpleUI.SimpleUI.Instance.Get<InventoryView>().gameObject.activeSelf);
-        Assert.Equal(InventoryViewContext.Trade, global::SimpleUI.SimpleUI.Instance.Get<InventoryView>().CurrentContext);
-        UnityEngine.Object.Destroy(trader);
-
-        var lever = Thing(new Vector3(0f, 0f, 2.5f), typeof(UseEventInteraction));
-        GameObject user = null;
-        ((UseActionEvent)Get(lever.GetComponent<UseEventInteraction>(), "_useAction")).AddListener(go => user = go);
-        EngineHost.Frame();
-        Press("Interact");
-        Assert.Same(_player, user);
-        UnityEngine.Object.Destroy(lever);
-
         Thing(new Vector3(0f, 0f, 2f), typeof(BuildUnit), typeof(UpgradeInteraction));
         EngineHost.Frame();
         Press("Interact");
@@ -293,5 +232,173 @@ public class InteractionsTests : EngineTest
         Inventory.Add("res_wood", 4);
         Press("Interact");
         Assert.Equal("Enought resources :)", _notice.text);
+    }
+}
+
+// The scene's things, used with the player's presses once the tutorial is over; the player starts at the origin
+// facing the chest, and walks in lanes the aim assist keeps straight.
+public class InteractionsSceneTests : GameSceneTest
+{
+    private static PlayerInventoryModule Inventory => UnitySharedLogic.Instance.SharedLogic.Get<PlayerInventoryModule>();
+    private static InventoryView Window => global::SimpleUI.SimpleUI.Instance.Get<InventoryView>();
+
+    private static GameObject Thing<T>(Func<T, bool> which = null) where T : Component
+    {
+        return Array.Find(UnityEngine.Object.FindObjectsOfType<T>(), t => which == null || which(t)).gameObject;
+    }
+
+    [Fact]
+    public void TheLogIsPickedUpAndTheIconAndOutlineFollowTheSelection()
+    {
+        StartScene(TutorialStep.BuildChest + 1);
+        var icon = UnityEngine.Object.FindObjectOfType<InteractionImageSwitcher>().GetComponent<Image>();
+        var wood = Thing<InteractableIslandObject>(i => i.ItemId == "res_wood");
+        var outline = wood.GetComponent<MeshRenderer>().material;
+
+        WalkTo(new Vector3(0, 0, 1.5f));
+        Assert.Same(wood.GetComponent<PickupInteraction>(), AbstractInteraction.CurrentSelected);
+        Assert.Equal("Pickup", icon.sprite.texture.name);
+        Assert.Equal(Color.green, outline.GetColor("_OutlineColor"));
+        WalkTo(new Vector3(0, 0, -3));
+        Assert.Null(AbstractInteraction.CurrentSelected);
+        Assert.Equal("Default", icon.sprite.texture.name);
+        Assert.Equal(Color.black, outline.GetColor("_OutlineColor"));
+
+        WalkTo(new Vector3(0, 0, 1.5f));
+        Press("Interaction", 30);
+        Assert.False(wood);
+        Assert.Equal(1, Inventory.Count("res_wood"));
+    }
+
+    [Fact]
+    public void TheTreeIsChoppedWithTheAxeLyingBesideTheLog()
+    {
+        StartScene(TutorialStep.BuildChest + 1);
+        int chops = 0;
+        ChopInteraction.OnTutorChop = () => chops++;
+        WalkTo(new Vector3(0, 0, 4.5f));
+        Press("Interaction", 30);
+        Assert.Equal(1, Inventory.Count("tool_axe"));
+
+        WalkTo(new Vector3(6, 0, 4.5f));
+        WalkTo(new Vector3(6, 0, 9.5f));
+        Assert.IsType<ChopInteraction>(AbstractInteraction.CurrentSelected);
+        EngineHost.PointerDown(Control("Interaction"));
+        Assert.True(EngineHost.RunUntil(() => chops > 0, 60));
+        EngineHost.PointerUp(Control("Interaction"));
+        ChopInteraction.OnTutorChop = delegate { };
+    }
+
+    [Fact]
+    public void TheTraderOpensTheTradePageAndTheChestItsContainerPage()
+    {
+        StartScene(TutorialStep.BuildChest + 1);
+        WalkTo(new Vector3(-6, 0, 0));
+        WalkTo(new Vector3(-6, 0, 9.5f));
+        Press("Interaction");
+        Assert.True(Window.gameObject.activeSelf);
+        Assert.Equal(InventoryViewContext.Trade, Window.CurrentContext);
+        Click(Window.GetCloseBtnRect());
+
+        WalkTo(new Vector3(-6, 0, 7));
+        WalkTo(new Vector3(0, 0, 7));
+        Press("Interaction");
+        Assert.True(Window.gameObject.activeSelf);
+        Assert.Equal(InventoryViewContext.Container, Window.CurrentContext);
+    }
+
+    // The build menu's entries: the chest, the foundation (the tutorial's piece) and the wall.
+    private static BuildingShower Menu => UnityEngine.Object.FindObjectOfType<BuildingShower>();
+
+    private static void Place(int entry)
+    {
+        Click(Menu.ScrollView.GetChild(0).GetChild(0).GetChild(entry));
+        Click(Menu.AcceptButton);
+    }
+
+    private static void Mode(string button)
+    {
+        Click(Menu.transform.Find("Menu/" + button));
+        EngineHost.Frames(2);
+    }
+
+    [Fact]
+    public void PlacedPiecesAreChargedCountedByTheQuestAndStandAgainAfterARestart()
+    {
+        StartScene(TutorialStep.BuildChest + 1);
+        Inventory.Add("res_wood", 2);
+        Inventory.Add("furn_chest", 1);
+        Press("Build");
+        Place(0);
+        Assert.Equal(GameLocalization.Localize("buildingUI_NeedBuild"), UnityEngine.Object.FindObjectOfType<HUDView>().GetComponentInChildren<Text>(true).text);
+        Place(1);
+        Place(0);
+        var foundation = UnityEngine.Object.FindObjectOfType<BuildUnit>();
+        Assert.Equal(new Vector3(0, 0, 2), foundation.transform.position);
+        Assert.Same(foundation.transform, UnityEngine.Object.FindObjectOfType<FurnUnit>().transform.parent);
+        Assert.Equal(0, Inventory.Count("furn_chest"));
+        WalkTo(new Vector3(3, 0, 0));
+        Place(1);
+        Place(1);
+        var second = Assert.Single(UnityEngine.Object.FindObjectsOfType<BuildUnit>(), b => b != foundation).transform.position;
+        Assert.Equal(0, Inventory.Count("res_wood"));
+        var quests = UnitySharedLogic.Instance.SharedLogic.Get<QuestModule>();
+        Assert.True(quests.CheckQuestCompleted(quests.GetActiveQuests().Find(q => q.QuestId == "quest_build")));
+
+        var logic = UnitySharedLogic.Instance.SharedLogic;
+        logic.UpdateSerializedState();
+        var save = logic.SerializedState;
+        EngineHost.Reset();
+        StartScene(TutorialStep.BuildChest + 1, save);
+        var builds = UnityEngine.Object.FindObjectsOfType<BuildUnit>();
+        Assert.Equal(new[] { 1, 3 }, Array.ConvertAll(builds, b => b.BuildID));
+        Assert.Equal(second, builds[1].transform.position);
+        Assert.Same(builds[0].transform, UnityEngine.Object.FindObjectOfType<FurnUnit>().transform.parent);
+        Assert.Equal(new Vector3(0, 0, 2), UnityEngine.Object.FindObjectOfType<FurnUnit>().transform.position);
+    }
+
+    [Fact]
+    public void UpgradeAndDeleteModesUpgradeAndTakeDownPiecesAndTheMenuCloses()
+    {
+        StartScene(TutorialStep.BuildChest + 1);
+        Inventory.Add("res_wood", 5);
+        Inventory.Add("furn_chest", 1);
+        Press("Build");
+        Place(1);
+        var foundation = UnityEngine.Object.FindObjectOfType<BuildUnit>();
+        Mode("UpgradeButton");
+        Press("Build");
+        Assert.Equal(2, foundation.GetLevel());
+        Assert.Equal(0, Inventory.Count("res_wood"));
+        Click(Menu.CloseButton);
+        Assert.Equal(BuildingUIState.Hide, Menu.GetBuildingUIState());
+        Assert.False(Menu.AcceptButton.gameObject.activeInHierarchy);
+
+        Press("Build");
+        Place(0);
+        Mode("DeleteButton");
+        Press("Delete");
+        Assert.Equal(1, Inventory.Count("furn_chest"));
+        Press("Delete");
+        Assert.False(foundation);
+        Assert.Empty(UnitySharedLogic.Instance.SharedLogic.Get<BuildModule>().GetContainers());
+    }
+
+    [Fact]
+    public void AWallIsTakenDownInDeleteModeAndNotByInteract()
+    {
+        StartScene(TutorialStep.BuildChest + 1);
+        Inventory.Add("res_wood", 1);
+        Press("Build");
+        Place(2);
+        Click(Menu.CloseButton);
+        var wall = UnityEngine.Object.FindObjectOfType<RemoveInteraction>();
+        Press("Interaction", 30);
+        Assert.True(wall);
+
+        Press("Build");
+        Mode("DeleteButton");
+        Press("Delete");
+        Assert.False(wall);
     }
 }

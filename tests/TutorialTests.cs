@@ -195,9 +195,8 @@ public class TutorialTests : EngineTest
         EngineHost.Frame();
         Views.Instance.GetOrCreate<InventoryView>().Show(InventoryViewContext.Container);
         EngineHost.Frames(31);
-        Assert.Equal(TutorialStep.GetItemsFromContainer, Step);
-        Assert.True(Enabled("Craft"));
-        Assert.False(FirstPersonControl.IsLockMove);
+        Assert.Equal(TutorialStep.OpenInvetory, Step);
+        Assert.True(Enabled("Inventory"));
     }
 
     public static IEnumerable<object[]> Steps()
@@ -211,7 +210,7 @@ public class TutorialTests : EngineTest
             Assert.Equal(TutorialStep.OpenInvetory, Step);
             Views.Instance.Hide<InventoryView>();
             Click(t._buttons.GetButtonObj("Inventory").transform);
-        }, TutorialStep.ItemsEquiping);
+        }, TutorialStep.CloseInventory);
         yield return Case(TutorialStep.CloseInventory,
             t => Click(Views.Instance.Get<InventoryView>().GetCloseBtnRect()), TutorialStep.ResourceCollection);
         yield return Case(TutorialStep.ResourceCollection, t =>
@@ -221,7 +220,7 @@ public class TutorialTests : EngineTest
             wood.Run(t._player);
             EngineHost.Frames(20);
         }, TutorialStep.OpenCraftForAxe);
-        yield return Case(TutorialStep.OpenCraftForAxe, showCraft, TutorialStep.CraftAxe);
+        yield return Case(TutorialStep.OpenCraftForAxe, showCraft, TutorialStep.CloseCraftAfterAxe);
         yield return Case(TutorialStep.CloseCraftAfterAxe, closeCraft, TutorialStep.Chop);
         yield return Case(TutorialStep.Chop, t => Object.FindObjectOfType<ChopInteraction>().OnFinish(), TutorialStep.War);
         yield return Case(TutorialStep.War, t =>
@@ -241,18 +240,11 @@ public class TutorialTests : EngineTest
             var mob = t._targets.GetTargetObj("Pirate_Tutor");
             Assert.True(mob.GetComponent<UseEventInteraction>().enabled);
             Views.Instance.GetOrCreate<InventoryView>().Show(InventoryViewContext.Container);
-        }, TutorialStep.GetPirateLoot);
+        }, TutorialStep.Build);
         yield return Case(TutorialStep.Build, t => t.BuildFour(), TutorialStep.OpenCraftForBox);
-        yield return Case(TutorialStep.OpenCraftForBox, showCraft, TutorialStep.CraftBox);
-        yield return Case(TutorialStep.CloseCraftAfterBox, closeCraft, TutorialStep.BuildChest);
+        yield return Case(TutorialStep.OpenCraftForBox, showCraft, TutorialStep.CloseCraftAfterBox);
+        yield return Case(TutorialStep.CloseCraftAfterBox, closeCraft, TutorialStep.BuildChest + 1);
     }
-
-    // Steps with no class: the tutorial waits there, with nothing locked.
-    private static readonly TutorialStep[] Waiting =
-    {
-        TutorialStep.GetItemsFromContainer, TutorialStep.ItemsEquiping, TutorialStep.CraftAxe,
-        TutorialStep.GetPirateLoot, TutorialStep.CraftBox, TutorialStep.BuildChest
-    };
 
     private static object[] Case(TutorialStep step, Action<TutorialTests> act, TutorialStep next)
     {
@@ -264,10 +256,10 @@ public class TutorialTests : EngineTest
         // The step enables Build once the player stands on the place.
         _buttons.EnableButton("Build");
         Click(_buttons.GetButtonObj("Build").transform);
-        var unit = Obj("Wall").AddComponent<BuildUnit>();
+        // The build menu raises this for each piece placed.
         for (var i = 0; i < builds; i++)
         {
-            unit.Build();
+            BuildUnit.OnTutorBuild();
         }
         EngineHost.Frame();
         Assert.Equal(TutorialStep.Build, Step);
@@ -294,14 +286,9 @@ public class TutorialTests : EngineTest
         act(this);
         EngineHost.Frame();
         Assert.Equal(next, Step);
-        Assert.False(Views.Instance.GetOrCreate<ModalBlockerUI>().gameObject.activeSelf);
-        if (Array.IndexOf(Waiting, next) >= 0)
-        {
-            EngineHost.Frames(60);
-            Assert.Equal(next, Step);
-            Assert.False(FirstPersonControl.IsLockMove);
-            Assert.True(Enabled("Sneak"));
-        }
+        // Only the close-craft steps put the blocker up.
+        Assert.Equal(next == TutorialStep.CloseCraftAfterAxe || next == TutorialStep.CloseCraftAfterBox,
+            Views.Instance.GetOrCreate<ModalBlockerUI>().gameObject.activeSelf);
     }
 
     [Fact]
@@ -326,7 +313,7 @@ public class TutorialTests : EngineTest
     [Fact]
     public void TargetManager_PlacesMarkersAndGroundEffects_AndDeletesThem()
     {
-        Scene(TutorialStep.GetItemsFromContainer);
+        Scene(TutorialStep.BuildChest + 1);
         var ground = Obj("Ground", new Vector3(3, -1, 3));
         ground.layer = LayerMask.NameToLayer("Island");
         ground.AddComponent<Collider>();
@@ -335,6 +322,7 @@ public class TutorialTests : EngineTest
         _targets.CreateTarget(new Vector3(3, 4, 3), tree.transform);
         _targets.CreateTarget(new Vector3(1, 2, 1), null);
         var marker = tree.GetComponentInChildren<TargetMoverRotator>();
+        Assert.Contains(Object.FindObjectsOfType<TargetMoverRotator>(), m => m.transform.position == new Vector3(1, 2, 1));
         Assert.Equal(new Vector3(3, 4, 3), marker.transform.position);
         Assert.Equal(2, tree.transform.childCount);
         var effect = tree.transform.GetChild(1);

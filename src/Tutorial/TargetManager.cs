@@ -51,9 +51,10 @@ namespace Tutorial
             var targetObj = Instantiate(_tutTargetPref);
             targetObj.transform.position = pos;
             targetObj.transform.SetParent(parent);
-            // Keeps only the height from the world position; X and Z are set to the parent's
-            // centre.
-            targetObj.transform.localPosition = new Vector3(0, targetObj.transform.localPosition.y, 0);
+            // Under a parent, keeps only the height from the world position; X and Z are set to
+            // the parent's centre. With no parent the marker stays where it was put.
+            if (parent != null)
+                targetObj.transform.localPosition = new Vector3(0, targetObj.transform.localPosition.y, 0);
             _tutTargetObjects.Add(targetObj);
 
             // With no parent, no ground effect is made, since its placement is relative to the

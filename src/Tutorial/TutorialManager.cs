@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using ConcreteSharedLogic.src;
@@ -11,7 +12,7 @@ namespace Tutorial
     /// <summary>
     /// Runs the tutorial steps as a state machine. It resumes at the step the save holds, runs
     /// the current step every frame and keeps the helpers the steps reach through _entity.
-    /// Steps named only by their TutorialStep value have no class: the tutorial waits there.
+    /// Steps named only by their TutorialStep value have no class and are passed over.
     /// </summary>
     public class TutorialManager : MonoBehaviour
     {
@@ -95,7 +96,14 @@ namespace Tutorial
 
         private void EnterCurrent()
         {
-            _states.TryGetValue(_currentStep, out _currentState);
+            // A step with no class is passed over, and the next one saved; past the last step the
+            // tutorial is over and no step runs.
+            while (!_states.TryGetValue(_currentStep, out _currentState) && Enum.IsDefined(typeof(TutorialStep), _currentStep))
+            {
+                _currentStep++;
+                Module.SetCurrentStep(_currentStep);
+            }
+
             if (_currentState != null)
             {
                 _currentState.Enter();

@@ -2,15 +2,80 @@ using System.Collections;
 using System.Collections.Generic;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
+using ConcreteSharedLogic.src.Items;
 using UnityEngine;
 
 namespace Core.Building
 {
     /// <summary>
-    /// Writes the builds and furniture standing in the scene to the save's BuildModule.
+    /// Writes the builds and furniture standing in the scene to the save's BuildModule, and puts
+    /// them back from it.
     /// </summary>
     public static class BuildManager
     {
+        public const string PrefabsFolder = "Buildings/";
+
+        /// <summary>
+        /// The pieces the build menu offers, in the definitions' order: each item with a prefab in
+        /// Resources/Buildings. A unit's BuildPath is its index here.
+        /// </summary>
+        public static List<GameItem> GetPieces()
+        {
+            return Definitions.GetAll<GameItem>().FindAll(item => Resources.Load<GameObject>(PrefabsFolder + item.Id) != null);
+        }
+
+        /// <summary>
+        /// Instantiates the piece under parent at the local position and rotation given.
+        /// </summary>
+        public static GameObject Place(byte buildPath, int buildId, int level, Transform parent, Vector3 localPosition, Vector3 localRotation)
+        {
+            GameObject unit = Object.Instantiate(Resources.Load<GameObject>(PrefabsFolder + GetPieces()[buildPath].Id), parent);
+            unit.transform.localPosition = localPosition;
+            unit.transform.localEulerAngles = localRotation;
+            BuildUnit build = unit.GetComponent<BuildUnit>();
+            if (build != null)
+            {
+                build.Init(buildPath, buildId, level);
+            }
+            else
+            {
+                unit.GetComponent<FurnUnit>().BuildPath = buildPath;
+                unit.GetComponent<FurnUnit>().BuildID = buildId;
+            }
+            return unit;
+        }
+
+        /// <summary>
+        /// One more than the highest BuildID standing, so the first unit gets 1 (0 means no parent).
+        /// </summary>
+        public static int NextBuildID()
+        {
+            int id = 0;
+            foreach (BuildContainer container in UnitySharedLogic.Instance.SharedLogic.Get<BuildModule>().GetContainers())
+            {
+                id = System.Math.Max(id, container.BuildID);
+            }
+            return id + 1;
+        }
+
+        /// <summary>
+        /// Puts the saved builds and furniture back where they stood. Builds are saved before the
+        /// furniture on them, so a parent always stands before its children.
+        /// </summary>
+        public static void LoadBuilds()
+        {
+            Dictionary<int, Transform> builds = new Dictionary<int, Transform>();
+            foreach (BuildContainer container in UnitySharedLogic.Instance.SharedLogic.Get<BuildModule>().GetContainers())
+            {
+                Transform parent;
+                builds.TryGetValue(container.BuildParentID, out parent);
+                GameObject unit = Place(container.BuildPath, container.BuildID, container.Level, parent,
+                    new Vector3(container.LocalPositionX, container.LocalPositionY, container.LocalPositionZ),
+                    new Vector3(container.LocalRotationX, container.LocalRotationY, container.LocalRotationZ));
+                if (unit.GetComponent<BuildUnit>() != null) builds[container.BuildID] = unit.transform;
+            }
+        }
+
         /// <summary>
         /// Saves on the next frame, once the objects destroyed this frame are gone.
         /// </summary>

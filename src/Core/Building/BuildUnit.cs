@@ -8,6 +8,7 @@ namespace Core.Building
     /// <summary>
     /// A placed building piece. Build raises it one level at once and then stays under
     /// construction for _buildTime seconds, during which it cannot be upgraded again.
+    /// OnTutorBuild is raised by the build menu for each piece placed.
     /// </summary>
     public class BuildUnit : MonoBehaviour, IRemovable
     {
@@ -26,11 +27,17 @@ namespace Core.Building
             return _level;
         }
 
+        public void Init(byte buildPath, int buildId, int level)
+        {
+            BuildPath = buildPath;
+            BuildID = buildId;
+            _level = level;
+        }
+
         public void Build()
         {
             _level++;
             IsCompleteBuilding = false;
-            OnTutorBuild();
             StartCoroutine(Constructing());
         }
 
