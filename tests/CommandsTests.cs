@@ -69,8 +69,9 @@ public class CommandsTests : EngineTest
     public void WaitFailsWhenItsConditionHolds()
     {
         bool broken = false;
-        int completed = 0, failed = 0;
-        var wait = CmdWait.Get(new CmdWaitData(1f, () => completed++, null, () => failed++, () => broken));
+        int completed = 0, failed = 0, executed = 0;
+        EngineHost.Frame(Dt);
+        var wait = CmdWait.Get(new CmdWaitData(1f, () => completed++, () => executed++, () => failed++, () => broken));
         wait.Execute();
         EngineHost.Frame(Dt);
         broken = true;
@@ -78,6 +79,8 @@ public class CommandsTests : EngineTest
 
         Assert.Equal(1, failed);
         Assert.Equal(0, completed);
+        Assert.Equal(2, executed);
+        Assert.Equal(0.5f, wait.ExecutedTime);
         Assert.Equal(CmdWait.CMDState.Fail, wait.CurrentState);
         Assert.True(wait != null);
     }

@@ -105,10 +105,11 @@ namespace Core.Commands
             {
                 if (FailCondition != null)
                 {
-                    // Fail stops the coroutines but the current iteration still finishes, so
-                    // OnExecute runs once more in the failing frame.
                     if (FailCondition())
+                    {
                         Fail();
+                        yield break;
+                    }
                 }
 
                 if (OnExecute != null)
