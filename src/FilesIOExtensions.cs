@@ -31,7 +31,10 @@ public static class FilesIOExtensions
         var imgContentsTemp = File.ReadAllBytes(path);
         // The size is only a starting value; LoadImage replaces it with the PNG's real dimensions.
         var imgFromFile = new Texture2D(width, height);
-        imgFromFile.LoadImage(imgContentsTemp);
+        if (!imgFromFile.LoadImage(imgContentsTemp))
+        {
+            throw new InvalidDataException("Not an image: " + path);
+        }
         return imgFromFile;
     }
 

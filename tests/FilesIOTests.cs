@@ -55,6 +55,10 @@ public class FilesIOTests : IDisposable
 
         Assert.False(FilesIOExtensions.ReadSprite(Path.Combine(_dir, "missing.png"), "missing", 1, 1, out sprite));
         Assert.Null(sprite);
+
+        File.WriteAllText(path, "not an image");
+        Assert.False(FilesIOExtensions.ReadSprite(path, "banner", 1, 1, out sprite));
+        Assert.Null(sprite);
     }
 
     [Fact]
