@@ -25,6 +25,11 @@ public class ExportLibTests
         public string Title;
         [ExportLib.Range(0f, 1f)] public float Ratio;
         public int Plain;
+        public Kind[] Kinds;
+        public bool[] Flags;
+        public Dictionary<Kind, bool> Has;
+        public int? Max, Min;
+        public float Weight { get; set; }
     }
 
     static FieldInfo Field(string name)
@@ -35,7 +40,7 @@ public class ExportLibTests
     // The chain an exporter builds: containers first, then the element converters.
     static IValueConverter Chain()
     {
-        var elements = new IValueConverter[] { new DigitsConverter(), new DefaultTypeConverter() };
+        var elements = new IValueConverter[] { new BoolConverter(), new EnumConverter(), new DigitsConverter(), new DefaultTypeConverter() };
         return new CompositeConverter(new ArrayConverter(elements), new DictionaryConverter(elements),
             new BoolConverter(), new EnumConverter(), new DigitsConverter(), new DefaultTypeConverter());
     }
@@ -48,7 +53,8 @@ public class ExportLibTests
         var cells = new Dictionary<string, string>
         {
             { "Ints", "[1;20]" }, { "Names", "[a;b]" }, { "Counts", "{a:1; b:2}" }, { "Speed", "2,5" },
-            { "Enabled", "1" }, { "Kind", "Stone" }, { "Title", "Raft" },
+            { "Enabled", "1" }, { "Kind", "Stone" }, { "Title", "Raft" }, { "Kinds", "[Wood;Stone]" },
+            { "Flags", "[1;0]" }, { "Has", "{Stone:1}" }, { "Max", "7" }, { "Min", "-7" },
         };
         foreach (var cell in cells)
         {
@@ -63,6 +69,14 @@ public class ExportLibTests
         Assert.True(def.Enabled);
         Assert.Equal(Kind.Stone, def.Kind);
         Assert.Equal("Raft", def.Title);
+        Assert.Equal(new[] { Kind.Wood, Kind.Stone }, def.Kinds);
+        Assert.Equal(new[] { true, false }, def.Flags);
+        Assert.True(def.Has[Kind.Stone]);
+        Assert.Equal(7, def.Max);
+        Assert.Equal(-7, def.Min);
+
+        new DigitsConverter().Convert("1.5", typeof(Def).GetProperty("Weight"), def);
+        Assert.Equal(1.5f, def.Weight);
     }
 
     [Fact]

@@ -27,15 +27,14 @@ namespace ExportLib.ConversionHandlers {
 			
 			for(int i = 0; i < strArray.Length; i++) {
 
-				// The proxy field is typed object, so converters that check field type never match
-				// an element. Each element is coerced to elemType here.
-				var proxy = new ArrElementProxy();
+				// The proxy field has the element type, so each element converts as a field of it.
+				var proxy = Activator.CreateInstance(typeof(ArrElementProxy<>).MakeGenericType(elemType));
 				var targetField = proxy.GetType().GetField("obj");
 
                 var curValueStr = strArray[i];
                 _composite.Convert(curValueStr, targetField, proxy);
 
-				targetArray.SetValue(System.Convert.ChangeType(proxy.obj, elemType), i);
+				targetArray.SetValue(targetField.GetValue(proxy), i);
 			}
 
 			fieldInfo.SetValue(targetObject, targetArray);
@@ -48,8 +47,8 @@ namespace ExportLib.ConversionHandlers {
 			return value.ToString().Contains("[") && value.ToString().Contains("]");
 		}
 
-		internal class ArrElementProxy {
-			public object obj;
+		internal class ArrElementProxy<T> {
+			public T obj;
 		}
 	}
 }

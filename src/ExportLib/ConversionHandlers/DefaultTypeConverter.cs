@@ -12,15 +12,15 @@ namespace ExportLib.ConversionHandlers {
 
 			var fType = fieldInfo.FieldType;
 
-			// Nullable fields take null directly. Other values go through ChangeType with the
-			// current culture.
+			// Nullable fields take null directly. Other values go through ChangeType to the
+			// underlying type, with the current culture.
 			var isNullable = fType.IsGenericType && fType.GetGenericTypeDefinition() == typeof(Nullable<>);
 			if (isNullable && value == null) {
 				fieldInfo.SetValue(targetObject, null);
 				return;
 			}
 
-			fieldInfo.SetValue(targetObject, System.Convert.ChangeType(value, fType));
+			fieldInfo.SetValue(targetObject, System.Convert.ChangeType(value, Nullable.GetUnderlyingType(fType) ?? fType));
 		}
 	}
 }

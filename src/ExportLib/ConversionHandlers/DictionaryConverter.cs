@@ -38,29 +38,29 @@ namespace ExportLib.ConversionHandlers {
 				var keyStr = kvPair[0].Trim();
 				var valStr2 = kvPair[1].Trim();
 
-				var proxy = new KeyValuePairProxy();
+				// The proxy fields have the key and value types, so each converts as a field of its type.
+				var proxy = Activator.CreateInstance(typeof(KeyValuePairProxy<,>).MakeGenericType(fType.GetGenericArguments()));
 				_composite.Convert(keyStr, proxy.GetType().GetField("key"), proxy);
 				_composite.Convert(valStr2, proxy.GetType().GetField("value"), proxy);
+				var key = proxy.GetType().GetField("key").GetValue(proxy);
 
-				// A duplicate key is checked on the converted proxy key, before the cast to the
-				// key type, and throws.
-				if(dict.Contains(proxy.key)) {
-					throw new Exception("already contains key:" + proxy.key);
+				// A duplicate key throws.
+				if(dict.Contains(key)) {
+					throw new Exception("already contains key:" + key);
 				}
 
-				var genericArgs = fieldInfo.FieldType.GetGenericArguments();
-				dict.Add(System.Convert.ChangeType(proxy.key, genericArgs[0]), System.Convert.ChangeType(proxy.value, genericArgs[1]));
+				dict.Add(key, proxy.GetType().GetField("value").GetValue(proxy));
 
 			}
 
 			fieldInfo.SetValue(targetObject, dict);
 		}
 
-		private sealed class KeyValuePairProxy {
+		private sealed class KeyValuePairProxy<TKey, TValue> {
 
-			public object key;
+			public TKey key;
 
-			public object value;
+			public TValue value;
 		}
 	}
 }

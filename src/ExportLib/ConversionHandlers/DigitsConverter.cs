@@ -18,8 +18,10 @@ namespace ExportLib.ConversionHandlers {
 		}
 
 		public void Convert(object value, FieldInfo fieldInfo, object targetObject) {
-		
-			var fType = fieldInfo.FieldType;
+			fieldInfo.SetValue(targetObject, Parse(value, fieldInfo.FieldType));
+		}
+
+		private static object Parse(object value, Type fType) {
 			var str = value.ToString();
 
 			// A comma becomes the decimal point and spaces vanish, so "1 000,5" becomes 1000.5.
@@ -29,19 +31,15 @@ namespace ExportLib.ConversionHandlers {
 			usCulture.NumberFormat.CurrencyDecimalSeparator = ".";
 			usCulture.NumberFormat.NumberDecimalSeparator = ".";
 
-			fieldInfo.SetValue(targetObject, System.Convert.ChangeType(str, fType, usCulture));
+			// A nullable type parses as its underlying type.
+			return System.Convert.ChangeType(str, Nullable.GetUnderlyingType(fType) ?? fType, usCulture);
 		}
 
 		/// <summary>
-		/// This overload turns dots into commas and parses with the current culture.
+		/// This overload parses as the field overload does.
 		/// </summary>
 		public void Convert(object value, PropertyInfo propertyInfo, object targetObject) {
-		
-			var fType = propertyInfo.PropertyType;
-
-			var str = value.ToString();
-			str = str.Replace('.', ',');
-			propertyInfo.SetValue(targetObject, System.Convert.ChangeType(str, fType), null);
+			propertyInfo.SetValue(targetObject, Parse(value, propertyInfo.PropertyType), null);
 		}
 	}
 }
