@@ -189,6 +189,19 @@ public class PromoTests : EngineTest
     }
 
     [Fact]
+    public void DecliningThePolicyShowsNoBannerSendsNoPacketAndMovesOn()
+    {
+        Run();
+        Assert.True(EngineHost.RunUntil(() => _loaded == true, 300));
+        EngineHost.Click(_privacy.DeclineButton.gameObject);
+        EngineHost.Frames(10);
+        Assert.Null(_view.BannerImage.sprite);
+        Assert.Equal("SceneLoader", SceneName);
+        Assert.False(SpinWait.SpinUntil(() => !_statistics.Received.IsEmpty, 500));
+        Assert.False(_privacy.IsAgreementConfirmed);
+    }
+
+    [Fact]
     public void ConfigWithoutBannersOrServerDownFailsTheLoadAndMovesOn()
     {
         WriteConfig(1, 1);

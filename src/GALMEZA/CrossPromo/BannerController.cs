@@ -73,9 +73,10 @@ namespace GALMEZA.CrossPromo
         {
             // Unsubscribes first so that repeated agreement events start only one wait.
             _privacyPolicyController.OnAgreement -= PrivacyPolicyAgreementHandler;
-            // The handler ignores isSuccess, so the banner is shown whether or not the agreement
-            // succeeded.
-            StartCoroutine(WaitForShow());
+            if (isSuccess)
+                StartCoroutine(WaitForShow());
+            else
+                SceneManager.LoadScene("SceneLoader");
         }
 
         private IEnumerator WaitForShow()
