@@ -149,9 +149,9 @@ public class BillingTests : EngineTest
     }
 
     [Fact]
-    public void TokenLongerThan255CharactersRegisters()
+    public void LengthsAreByteCountsForALongTokenAndNonAsciiText()
     {
-        Create(_server.Port).WritePurchaseData(Purchase(new string('t', 300)));
+        Create(_server.Port).WritePurchaseData(new VerificationData("gold_pack_ö", new string('ö', 150), "transaction", "jörg@example.org", true, PurchaseType.Consumable, BillingVerificator.ActiveStore));
 
         Assert.True(Run(() => _results.Count == 1, 4f));
         Assert.Equal(0, _server.Rejected);

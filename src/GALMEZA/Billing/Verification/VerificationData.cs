@@ -81,17 +81,17 @@ namespace GALMEZA.Billing.Verification
             var enc = Encoding.UTF8;
             int length = 1;
 
-            byte[] emailLength = new byte[] { (byte)currEmail.Length };
+            byte[] emailLength = new byte[] { (byte)enc.GetByteCount(currEmail) };
             length += sizeof(byte);
             byte[] emailBytes = enc.GetBytes(currEmail);
             length += emailBytes.Length;
 
-            byte[] tokenLength = new byte[] { (byte)(currToken.Length >> 8), (byte)(currToken.Length) };
+            byte[] tokenLength = new byte[] { (byte)(enc.GetByteCount(currToken) >> 8), (byte)enc.GetByteCount(currToken) };
             length += sizeof(short);
             byte[] tokenBytes = enc.GetBytes(currToken);
             length += tokenBytes.Length;
 
-            byte[] productIdLength = new byte[] { (byte)currProductId.Length };
+            byte[] productIdLength = new byte[] { (byte)enc.GetByteCount(currProductId) };
             length += sizeof(byte);
             byte[] productIdBytes = enc.GetBytes(currProductId);
             length += productIdBytes.Length;
