@@ -192,6 +192,21 @@ public class BillingTests : EngineTest
     }
 
     [Fact]
+    public void TwoPurchasesWaitingAtRestartEachGetTheirOwnPaymentIdAndResults()
+    {
+        var verificator = new GameObject("Billing").AddComponent<BillingVerificator>();
+        verificator.WritePurchaseData(Purchase("token-first"));
+        verificator.WritePurchaseData(Purchase("token-second"));
+        verificator.gameObject.SetActive(false);
+        UnityEngine.Object.Destroy(verificator.gameObject);
+
+        Create(_server.Port);
+
+        Assert.True(Run(() => _results.Select(r => r.Value.Token).Distinct().Count() == 2, 6f));
+        Assert.All(_results, r => Assert.Equal(r.Value.Token, _server.TokenOf(r.Value.PaymentID)));
+    }
+
+    [Fact]
     public void WithNoAnswerTheReconnectTimerClosesTheSocketAndTriesAgain()
     {
         var silent = new TcpListener(IPAddress.Loopback, 0);

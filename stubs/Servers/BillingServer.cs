@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using GALMEZA.Billing.Verification;
 
@@ -16,6 +17,7 @@ namespace Servers
         public const int DefaultPort = 9096;
 
         private readonly Dictionary<long, bool> _paidByPaymentId = new Dictionary<long, bool>();
+        private readonly Dictionary<long, string> _tokenByPaymentId = new Dictionary<long, string>();
         private TcpListener _listener;
         private long _lastPaymentId;
         private int _rejected;
@@ -43,6 +45,15 @@ namespace Servers
         public void Stop()
         {
             _listener.Stop();
+        }
+
+        // The token that the payment was registered for.
+        public string TokenOf(long paymentId)
+        {
+            lock (_paidByPaymentId)
+            {
+                return _tokenByPaymentId[paymentId];
+            }
         }
 
         // For tests only: the store has confirmed this payment.
@@ -145,6 +156,7 @@ namespace Servers
             lock (_paidByPaymentId)
             {
                 _paidByPaymentId[++_lastPaymentId] = false;
+                _tokenByPaymentId[_lastPaymentId] = Encoding.UTF8.GetString(command, tokenAt + 2, tokenLength);
                 return _lastPaymentId;
             }
         }

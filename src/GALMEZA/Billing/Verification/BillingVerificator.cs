@@ -190,7 +190,7 @@ namespace GALMEZA.Billing.Verification
         private void OnDataReceivedHandler(byte[] answerDataBytes)
         {
             _reconnectionTimer.Stop();
-            _messageDataQueue.Dequeue();
+            var sentData = _messageDataQueue.Dequeue();
 
             if (answerDataBytes != null)
             {
@@ -203,7 +203,7 @@ namespace GALMEZA.Billing.Verification
 
                     Debug.Log("###### [BillingManager] -> SendPaymentRequest paymentId : " + paymentID);
 
-                    OnServerRegisterTransactionCallback(paymentID);
+                    OnServerRegisterTransactionCallback(paymentID, sentData.ID);
                 }
                 else if (commandCode == (byte)Commands.VerifyTransactionCommand)
                 {
@@ -251,9 +251,10 @@ namespace GALMEZA.Billing.Verification
             RequestVerification();
         }
 
-        private void OnServerRegisterTransactionCallback(long paymentID)
+        private void OnServerRegisterTransactionCallback(long paymentID, string token)
         {
-            var purchaseData = _writeQueue.Dequeue();
+            var purchaseData = _writeQueue.First(d => d.Token == token);
+            _writeQueue = new Queue<IPurchaseData>(_writeQueue.Where(d => d != purchaseData));
 
             if (paymentID < 0)
             {
