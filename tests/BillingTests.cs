@@ -149,9 +149,9 @@ public class BillingTests : EngineTest
     }
 
     [Fact]
-    public void TokenLongerThan255CharactersRegisters()
+    public void LengthsAreByteCountsForALongTokenAndNonAsciiText()
     {
-        Create(_server.Port).WritePurchaseData(Purchase(new string('t', 300)));
+        Create(_server.Port).WritePurchaseData(new VerificationData("gold_pack_ö", new string('ö', 150), "transaction", "jörg@example.org", true, PurchaseType.Consumable, BillingVerificator.ActiveStore));
 
         Assert.True(Run(() => _results.Count == 1, 4f));
         Assert.Equal(0, _server.Rejected);
@@ -189,6 +189,21 @@ public class BillingTests : EngineTest
         var restored = _results.Select(r => r.Value).ToList();
         Assert.Contains(restored, d => d.Token == "token-registered" && d.PaymentID == registered.PaymentID);
         Assert.Contains(restored, d => d.Token == "token-queued" && d.PaymentID > 0);
+    }
+
+    [Fact]
+    public void TwoPurchasesWaitingAtRestartEachGetTheirOwnPaymentIdAndResults()
+    {
+        var verificator = new GameObject("Billing").AddComponent<BillingVerificator>();
+        verificator.WritePurchaseData(Purchase("token-first"));
+        verificator.WritePurchaseData(Purchase("token-second"));
+        verificator.gameObject.SetActive(false);
+        UnityEngine.Object.Destroy(verificator.gameObject);
+
+        Create(_server.Port);
+
+        Assert.True(Run(() => _results.Select(r => r.Value.Token).Distinct().Count() == 2, 6f));
+        Assert.All(_results, r => Assert.Equal(r.Value.Token, _server.TokenOf(r.Value.PaymentID)));
     }
 
     [Fact]
