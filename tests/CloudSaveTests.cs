@@ -271,6 +271,7 @@ public class CloudSaveTests : EngineTest
         EngineHost.Frames(5);
         Assert.Equal(ConnectionState.Disconnected, game.GetConnectionState());
         Assert.False(game.IsInitialized);
+        Assert.Equal(GameLocalization.Localize("no_internet_warning"), SimpleUI.StatusesShower.Instance.GetComponent<Text>().text);
 
         CryptoData.OnCheatDetect();
         Assert.False(game.CanSave);

@@ -179,11 +179,10 @@ namespace ConcreteSharedLogic.src
             }
 
 
-            // Without a network object the offline timer is held at zero and the connection checks
-            // below are skipped.
+            // Without a network object the offline timer keeps what OnAwake set and the connection
+            // checks below are skipped.
             if (_network == null)
             {
-                WithoutInternetTime = 0;
                 return;
             }
 
