@@ -214,15 +214,18 @@ public class CloudSaveTests : EngineTest
         Assert.Equal(1, Level(game));
     }
 
+    // The loader scene, which FullReload loads again.
+    private static void RegisterLoaderScene() => EngineHost.RegisterScene(Core.SceneLoader.LoaderScene, () =>
+    {
+        var loader = new GameObject("Loader");
+        loader.AddComponent<UnitySharedLogic>();
+        loader.AddComponent<Core.SceneLoader>();
+    });
+
     [Fact]
     public void SocialSignInAndOutRegisterAgainAndCompareSaves()
     {
-        EngineHost.RegisterScene(Core.SceneLoader.LoaderScene, () =>
-        {
-            var loader = new GameObject("Loader");
-            loader.AddComponent<UnitySharedLogic>();
-            loader.AddComponent<Core.SceneLoader>();
-        });
+        RegisterLoaderScene();
         var game = Launch();
         string deviceToken = TokenManager.Token;
         game.SharedLogic.Get<ExperienceModule>().AddExp(100);
@@ -259,6 +262,24 @@ public class CloudSaveTests : EngineTest
         Assert.True(Run(() => UnitySharedLogic.Instance != game && UnitySharedLogic.Instance.IsInitialized));
         Assert.Equal(2, Level(UnitySharedLogic.Instance));
         Assert.True(Run(() => SceneManagerName() == Core.SceneLoader.GameScene));
+    }
+
+    [Fact]
+    public void ConnectionLostForTheRestartTimeRestartsTheGameWhichComesBackWithTheServer()
+    {
+        RegisterLoaderScene();
+        var game = Launch();
+        int port = _server.Port;
+        _server.Stop();
+        Assert.True(Run(() => game.GetConnectionState() != ConnectionState.Connected));
+
+        EngineHost.Frames(UnitySharedLogic.TimeToRestartWithoutInternet - 1, 1f);
+        Assert.Equal(game, UnitySharedLogic.Instance);
+        EngineHost.Frames(2, 1f);
+        Assert.NotEqual(game, UnitySharedLogic.Instance);
+
+        _server.Start(port);
+        Assert.True(Run(() => UnitySharedLogic.Instance.IsInitialized));
     }
 
     private static string SceneManagerName() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
