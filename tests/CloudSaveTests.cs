@@ -264,6 +264,21 @@ public class CloudSaveTests : EngineTest
         Assert.True(Run(() => SceneManagerName() == Core.SceneLoader.GameScene));
     }
 
+    // The first request of that code gets no answer and times out into an empty reply: the time sync sends again,
+    // a first registration registers again.
+    [Theory]
+    [InlineData(CommandsCodes.DateTimeSync)]
+    [InlineData(CommandsCodes.Registration)]
+    public void RequestTimingOutAtStartIsRetried(CommandsCodes code)
+    {
+        _server.Unanswered = code;
+
+        var game = Launch();
+
+        Assert.Equal(1, Logged("Timed out: " + code));
+        Assert.Equal(1, Level(game));
+    }
+
     [Fact]
     public void ConnectionLostForTheRestartTimeRestartsTheGameWhichComesBackWithTheServer()
     {

@@ -11,7 +11,8 @@ namespace Networking
     /// ServerIp:ServerPort without blocking; PollEvents, called from the main thread, delivers
     /// each reply to the request it answers. A request carries [code, id, token, data] and its
     /// reply [id, ok, data]; a request with no reply within its timeout, a refused one and the
-    /// ones pending when the connection drops go to their onFail.
+    /// ones pending when the connection drops go to their onFail, or with no onFail to their
+    /// onResult as an empty reply.
     /// </summary>
     public class NetworkManager
     {
@@ -95,11 +96,13 @@ namespace Networking
             PendingRequest request;
             if (!_pending.TryGetValue(id, out request))
                 return;
+            if (!ok)
+            {
+                Fail(id, request.Cmd.Code + " refused");
+                return;
+            }
             _pending.Remove(id);
-            if (ok)
-                request.OnResult?.Invoke(data);
-            else
-                request.OnFail?.Invoke(request.Cmd.Code + " refused");
+            request.OnResult?.Invoke(data);
         }
 
         private void Fail(int id, string reason)
@@ -109,7 +112,10 @@ namespace Networking
                 return;
             _pending.Remove(id);
             Debug.LogWarning(reason);
-            request.OnFail?.Invoke(reason);
+            if (request.OnFail != null)
+                request.OnFail(reason);
+            else
+                request.OnResult?.Invoke(new byte[0]);
         }
 
         private void FailAll(string reason)

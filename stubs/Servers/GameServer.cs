@@ -2,7 +2,8 @@
 // game's NetworkManager requests from what it was sent and what it stored, in memory:
 // DateTimeSync its clock, Registration a token (the device's own, or the social account's when a
 // social id comes with it; a new one the first time), LoadData the token's save (empty for a new
-// player), SaveData stores the save under the token.
+// player), SaveData stores the save under the token. Only a test's own setting (Unanswered) leaves a
+// request without an answer.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,6 +31,9 @@ namespace Servers
             _listener.NetworkReceiveEvent += OnReceive;
         }
 
+        // The next request of this code gets no answer, as from a server too busy to answer in time.
+        public CommandsCodes? Unanswered;
+
         public int Port
         {
             get { return _server.LocalPort; }
@@ -54,6 +58,11 @@ namespace Servers
             string token = reader.GetString();
             byte[] data = reader.GetBytesWithLength();
             reader.Recycle();
+            if (code == Unanswered)
+            {
+                Unanswered = null;
+                return;
+            }
 
             byte[] reply;
             bool ok;
