@@ -223,7 +223,7 @@ public class CloudSaveTests : EngineTest
     });
 
     [Fact]
-    public void SocialSignInAndOutRegisterAgainAndCompareSaves()
+    public void SocialSignInAndOutRegisterAgainAndCompareSavesAndATakenAccountIsSignedInAgainAfterRestart()
     {
         RegisterLoaderScene();
         var game = Launch();
@@ -262,6 +262,15 @@ public class CloudSaveTests : EngineTest
         Assert.True(Run(() => UnitySharedLogic.Instance != game && UnitySharedLogic.Instance.IsInitialized));
         Assert.Equal(2, Level(UnitySharedLogic.Instance));
         Assert.True(Run(() => SceneManagerName() == Core.SceneLoader.GameScene));
+
+        // The next start signs in again (the sign-in stand-in refuses until the player signs in) and loads the account's save.
+        Launch(restart: true, waitInitialized: false);
+        Assert.True(Run(() => Dialog() != null));
+        Assert.Equal(GameLocalization.Localize("gp_failed_title"), DialogText("Title"));
+        EngineHost.SignInSocial("player-1");
+        EngineHost.Click(Child("Yes"));
+        Assert.True(Run(() => UnitySharedLogic.Instance.IsInitialized));
+        Assert.Equal(2, Level(UnitySharedLogic.Instance));
     }
 
     // The first request of that code gets no answer and times out into an empty reply: the time sync sends again,

@@ -695,6 +695,7 @@ namespace ConcreteSharedLogic.src
         void CompareVersions(byte[] loadedData)
         {
             Debug.Log("Comparing versions");
+            PlayerPrefs.SetInt(IsSocialConnected, 1);
 
             // An account with no save keeps the current progress, so saving is simply turned back
             // on.
@@ -721,6 +722,7 @@ namespace ConcreteSharedLogic.src
                 return;
 
             Debug.Log("Procceding social conntection sing out");
+            PlayerPrefs.SetInt(IsSocialConnected, 0);
             CanSave = false;
             RegisterAndLoad(CompareVersionsSignOut);
 
