@@ -214,15 +214,18 @@ public class CloudSaveTests : EngineTest
         Assert.Equal(1, Level(game));
     }
 
-    [Fact]
-    public void SocialSignInAndOutRegisterAgainAndCompareSaves()
+    // The loader scene, which FullReload loads again.
+    private static void RegisterLoaderScene() => EngineHost.RegisterScene(Core.SceneLoader.LoaderScene, () =>
     {
-        EngineHost.RegisterScene(Core.SceneLoader.LoaderScene, () =>
-        {
-            var loader = new GameObject("Loader");
-            loader.AddComponent<UnitySharedLogic>();
-            loader.AddComponent<Core.SceneLoader>();
-        });
+        var loader = new GameObject("Loader");
+        loader.AddComponent<UnitySharedLogic>();
+        loader.AddComponent<Core.SceneLoader>();
+    });
+
+    [Fact]
+    public void SocialSignInAndOutRegisterAgainAndCompareSavesAndATakenAccountIsSignedInAgainAfterRestart()
+    {
+        RegisterLoaderScene();
         var game = Launch();
         string deviceToken = TokenManager.Token;
         game.SharedLogic.Get<ExperienceModule>().AddExp(100);
@@ -259,6 +262,48 @@ public class CloudSaveTests : EngineTest
         Assert.True(Run(() => UnitySharedLogic.Instance != game && UnitySharedLogic.Instance.IsInitialized));
         Assert.Equal(2, Level(UnitySharedLogic.Instance));
         Assert.True(Run(() => SceneManagerName() == Core.SceneLoader.GameScene));
+
+        // The next start signs in again (the sign-in stand-in refuses until the player signs in) and loads the account's save.
+        Launch(restart: true, waitInitialized: false);
+        Assert.True(Run(() => Dialog() != null));
+        Assert.Equal(GameLocalization.Localize("gp_failed_title"), DialogText("Title"));
+        EngineHost.SignInSocial("player-1");
+        EngineHost.Click(Child("Yes"));
+        Assert.True(Run(() => UnitySharedLogic.Instance.IsInitialized));
+        Assert.Equal(2, Level(UnitySharedLogic.Instance));
+    }
+
+    // The first request of that code gets no answer and times out into an empty reply: the time sync sends again,
+    // a first registration registers again.
+    [Theory]
+    [InlineData(CommandsCodes.DateTimeSync)]
+    [InlineData(CommandsCodes.Registration)]
+    public void RequestTimingOutAtStartIsRetried(CommandsCodes code)
+    {
+        _server.Unanswered = code;
+
+        var game = Launch();
+
+        Assert.Equal(1, Logged("Timed out: " + code));
+        Assert.Equal(1, Level(game));
+    }
+
+    [Fact]
+    public void ConnectionLostForTheRestartTimeRestartsTheGameWhichComesBackWithTheServer()
+    {
+        RegisterLoaderScene();
+        var game = Launch();
+        int port = _server.Port;
+        _server.Stop();
+        Assert.True(Run(() => game.GetConnectionState() != ConnectionState.Connected));
+
+        EngineHost.Frames(UnitySharedLogic.TimeToRestartWithoutInternet - 1, 1f);
+        Assert.Equal(game, UnitySharedLogic.Instance);
+        EngineHost.Frames(2, 1f);
+        Assert.NotEqual(game, UnitySharedLogic.Instance);
+
+        _server.Start(port);
+        Assert.True(Run(() => UnitySharedLogic.Instance.IsInitialized));
     }
 
     private static string SceneManagerName() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
@@ -271,6 +316,7 @@ public class CloudSaveTests : EngineTest
         EngineHost.Frames(5);
         Assert.Equal(ConnectionState.Disconnected, game.GetConnectionState());
         Assert.False(game.IsInitialized);
+        Assert.Equal(GameLocalization.Localize("no_internet_warning"), SimpleUI.StatusesShower.Instance.GetComponent<Text>().text);
 
         CryptoData.OnCheatDetect();
         Assert.False(game.CanSave);

@@ -179,11 +179,10 @@ namespace ConcreteSharedLogic.src
             }
 
 
-            // Without a network object the offline timer is held at zero and the connection checks
-            // below are skipped.
+            // Without a network object the offline timer keeps what OnAwake set and the connection
+            // checks below are skipped.
             if (_network == null)
             {
-                WithoutInternetTime = 0;
                 return;
             }
 
@@ -192,6 +191,7 @@ namespace ConcreteSharedLogic.src
                 WithoutInternetTime += Time.deltaTime;
                 if (WithoutInternetTime >= TimeToRestartWithoutInternet)
                 {
+                    Core.SceneLoader.FullReload();
                 }
             }
             else
@@ -695,6 +695,7 @@ namespace ConcreteSharedLogic.src
         void CompareVersions(byte[] loadedData)
         {
             Debug.Log("Comparing versions");
+            PlayerPrefs.SetInt(IsSocialConnected, 1);
 
             // An account with no save keeps the current progress, so saving is simply turned back
             // on.
@@ -721,6 +722,7 @@ namespace ConcreteSharedLogic.src
                 return;
 
             Debug.Log("Procceding social conntection sing out");
+            PlayerPrefs.SetInt(IsSocialConnected, 0);
             CanSave = false;
             RegisterAndLoad(CompareVersionsSignOut);
 
