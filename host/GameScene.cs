@@ -60,8 +60,8 @@ namespace Host
             EngineHost.RegisterPrefab("Tutorial/Target", Inactive("Target", typeof(TargetMoverRotator)));
             EngineHost.RegisterPrefab("Tutorial/Effect", Inactive("Effect"));
             var pirate = Inactive("Pirate_Tutor", typeof(Collider), typeof(HumanoidTutorInput), typeof(Animator), typeof(TutorIslandMob));
-            pirate.GetComponent<Collider>().radius = 1.5f;
-            Placed("Head", new Vector3(0, 1.5f, 0)).transform.SetParent(pirate.transform);
+            pirate.GetComponent<Collider>().radius = 1.8f;
+            Placed("Head", new Vector3(0, 1.6f, 0)).transform.SetParent(pirate.transform);
             Selectable(pirate.AddComponent<UseEventInteraction>(), IconInteractionType.Use);
             pirate.GetComponent<UseEventInteraction>().enabled = false;
             OpensContainer(pirate.GetComponent<UseEventInteraction>());

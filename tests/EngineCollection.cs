@@ -77,7 +77,7 @@ public abstract class GameSceneTest : EngineTest
         EngineHost.Frame();
     }
 
-    // Pushes the joystick toward the place until the player stands within reach of it.
+    // Pushes the joystick toward the place until the player stands within reach of it, or can't move.
     protected bool WalkTo(Vector3 place, float reach = 0.3f)
     {
         var done = EngineHost.RunUntil(() =>
@@ -87,7 +87,7 @@ public abstract class GameSceneTest : EngineTest
             var push = way.magnitude < reach ? Vector3.zero : way.normalized;
             CustomInput.CustomAxis.AllAxis["Vertical"].SetAxisValue(Vector3.Dot(Player.transform.forward, push));
             CustomInput.CustomAxis.AllAxis["Horizontal"].SetAxisValue(Vector3.Dot(Player.transform.right, push));
-            return push == Vector3.zero;
+            return push == Vector3.zero || Core.Character.FirstPersonHands.FirstPersonControl.IsLockMove;
         }, 600);
         EngineHost.Frame();
         return done;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ConcreteSharedLogic.src;
 using Core.Building;
 using Core.Character.AI;
@@ -338,5 +339,105 @@ public class TutorialTests : EngineTest
         EngineHost.Frame();
         Assert.Equal(0, tree.transform.childCount);
         Assert.Empty(Object.FindObjectsOfType<TargetMoverRotator>());
+    }
+}
+
+// A new player taken through the tutorial by the player's presses alone, in the game scene the host builds.
+public class TutorialSceneTests : GameSceneTest
+{
+    private static TutorialStep Step => UnitySharedLogic.Instance.SharedLogic.Get<TutorialModule>().GetCurrentStep();
+    private readonly List<string> _entered = new List<string>();
+
+    // Runs frames, closing the mentor's dialogs as they come, until the tutorial is at the step.
+    private void Until(TutorialStep step, int frames = 300)
+    {
+        Assert.True(EngineHost.RunUntil(() =>
+        {
+            var dialog = Object.FindObjectOfType<Dialog>();
+            if (dialog != null)
+            {
+                EngineHost.Click(dialog.transform.Find("CloseButton").gameObject);
+            }
+            return Step == step;
+        }, frames), "at " + Step + ", not " + step);
+        EngineHost.Frame();
+    }
+
+    private void Entered()
+    {
+        _entered.AddRange(EngineHost.LogLines.FindAll(l => l.StartsWith("Tutorial step ")));
+        EngineHost.LogLines.Clear();
+    }
+
+    [Fact]
+    public void ANewPlayerIsTakenThroughEveryStepToTheEnd_AndARestartResumesAtTheSavedStep()
+    {
+        StartScene(TutorialStep.MoveControl);
+        WalkTo(new Vector3(0, 0, 4));
+        Until(TutorialStep.MoveControlToChest);
+        Assert.Contains(Object.FindObjectsOfType<TargetMoverRotator>(), m => m.transform.position.x == 0 && m.transform.position.z == 10);
+        WalkTo(new Vector3(0, 0, 7));
+        Until(TutorialStep.OpenContainer);
+        Press("Interaction");
+        Until(TutorialStep.OpenInvetory);
+        Click(Views.Instance.Get<InventoryView>().GetCloseBtnRect());
+        Press("Inventory");
+        Until(TutorialStep.CloseInventory);
+        Click(Views.Instance.Get<InventoryView>().GetCloseBtnRect());
+        Until(TutorialStep.ResourceCollection);
+        EngineHost.Frames(5);
+        Press("Interaction");
+        Until(TutorialStep.OpenCraftForAxe);
+
+        Entered();
+        var logic = UnitySharedLogic.Instance.SharedLogic;
+        logic.UpdateSerializedState();
+        var save = logic.SerializedState;
+        EngineHost.Reset();
+        StartScene(TutorialStep.MoveControl, save);
+        Assert.Equal(TutorialStep.OpenCraftForAxe, Step);
+
+        Press("Craft");
+        Until(TutorialStep.CloseCraftAfterAxe);
+        Click(Views.Instance.Get<CraftView>().GetCloseButtonRect());
+        Until(TutorialStep.Chop);
+        EngineHost.Frames(70);
+        WalkTo(Object.FindObjectOfType<ChopInteraction>().transform.position, 2.5f);
+        EngineHost.PointerDown(Control("Interaction"));
+        Until(TutorialStep.War);
+        EngineHost.PointerUp(Control("Interaction"));
+        Until(TutorialStep.War, 60);
+        WalkTo(Object.FindObjectOfType<TutorIslandMob>().transform.position, 2);
+        EngineHost.PointerDown(Control("Action"));
+        Until(TutorialStep.OpenPirateContainer);
+        EngineHost.PointerUp(Control("Action"));
+        EngineHost.Frames(5);
+        Press("Interaction");
+        Until(TutorialStep.Build);
+        WalkTo(Object.FindObjectOfType<TargetManager>().GetTargetObj("BuildingPlace_0").transform.position, 1);
+        Until(TutorialStep.Build, 30);
+        Press("Build");
+        var menu = Object.FindObjectOfType<BuildingShower>();
+        Click(menu.ScrollView.GetChild(0).GetChild(0).GetChild(1));
+        for (var i = 0; i < 4; i++)
+        {
+            Click(menu.AcceptButton);
+        }
+        Click(menu.CloseButton);
+        Until(TutorialStep.OpenCraftForBox);
+        Assert.Equal(4, Object.FindObjectsOfType<BuildUnit>().Length);
+        Press("Craft");
+        Until(TutorialStep.CloseCraftAfterBox);
+        Click(Views.Instance.Get<CraftView>().GetCloseButtonRect());
+        Until(TutorialStep.BuildChest + 1);
+
+        Entered();
+        Assert.Equal(new[]
+        {
+            TutorialStep.MoveControl, TutorialStep.MoveControlToChest, TutorialStep.OpenContainer, TutorialStep.OpenInvetory, TutorialStep.CloseInventory,
+            TutorialStep.ResourceCollection, TutorialStep.OpenCraftForAxe, TutorialStep.CloseCraftAfterAxe, TutorialStep.Chop,
+            TutorialStep.War, TutorialStep.OpenPirateContainer, TutorialStep.Build, TutorialStep.OpenCraftForBox,
+            TutorialStep.CloseCraftAfterBox
+        }.Select(s => "Tutorial step " + s), _entered.Distinct());
     }
 }

@@ -83,7 +83,6 @@ namespace Tutorial
                 return;
             }
 
-            Debug.Log("Tutorial step " + step);
             Module.SetCurrentStep(step);
             _currentStep = step;
             if (_currentState != null)
@@ -100,10 +99,12 @@ namespace Tutorial
             // tutorial is over and no step runs.
             while (!_states.TryGetValue(_currentStep, out _currentState) && Enum.IsDefined(typeof(TutorialStep), _currentStep))
             {
+                Debug.Log("Tutorial passes over " + _currentStep);
                 _currentStep++;
                 Module.SetCurrentStep(_currentStep);
             }
 
+            Debug.Log(_currentState != null ? "Tutorial step " + _currentStep : "Tutorial is over");
             if (_currentState != null)
             {
                 _currentState.Enter();
