@@ -63,6 +63,16 @@ public abstract class GameSceneTest : EngineTest
         EngineHost.Frames(2);
     }
 
+    // The app closes and starts again from the save as it stands.
+    protected void Restart()
+    {
+        var logic = UnitySharedLogic.Instance.SharedLogic;
+        logic.UpdateSerializedState();
+        var save = logic.SerializedState;
+        EngineHost.Reset();
+        StartScene(TutorialStep.MoveControl, save);
+    }
+
     protected static GameObject Control(string name) => UnityEngine.Object.FindObjectOfType<ButtonsManager>().GetButtonObj(name);
 
     protected static void Press(string control, int frames = 2)

@@ -345,11 +345,7 @@ public class InteractionsSceneTests : GameSceneTest
         var quests = UnitySharedLogic.Instance.SharedLogic.Get<QuestModule>();
         Assert.True(quests.CheckQuestCompleted(quests.GetActiveQuests().Find(q => q.QuestId == "quest_build")));
 
-        var logic = UnitySharedLogic.Instance.SharedLogic;
-        logic.UpdateSerializedState();
-        var save = logic.SerializedState;
-        EngineHost.Reset();
-        StartScene(TutorialStep.BuildChest + 1, save);
+        Restart();
         var builds = UnityEngine.Object.FindObjectsOfType<BuildUnit>();
         Assert.Equal(new[] { 1, 3 }, Array.ConvertAll(builds, b => b.BuildID));
         Assert.Equal(second, builds[1].transform.position);

@@ -390,11 +390,7 @@ public class TutorialSceneTests : GameSceneTest
         Until(TutorialStep.OpenCraftForAxe);
 
         Entered();
-        var logic = UnitySharedLogic.Instance.SharedLogic;
-        logic.UpdateSerializedState();
-        var save = logic.SerializedState;
-        EngineHost.Reset();
-        StartScene(TutorialStep.MoveControl, save);
+        Restart();
         Assert.Equal(TutorialStep.OpenCraftForAxe, Step);
 
         Press("Craft");
