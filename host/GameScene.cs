@@ -62,9 +62,9 @@ namespace Host
             var pirate = Inactive("Pirate_Tutor", typeof(Collider), typeof(HumanoidTutorInput), typeof(Animator), typeof(TutorIslandMob));
             pirate.GetComponent<Collider>().radius = 1.8f;
             Placed("Head", new Vector3(0, 1.6f, 0)).transform.SetParent(pirate.transform);
-            Selectable(pirate.AddComponent<UseEventInteraction>(), IconInteractionType.Use);
-            pirate.GetComponent<UseEventInteraction>().enabled = false;
-            OpensContainer(pirate.GetComponent<UseEventInteraction>());
+            var loot = Selectable(pirate.AddComponent<UseEventInteraction>(), IconInteractionType.Use);
+            loot.enabled = false;
+            OpensContainer(loot);
             EngineHost.RegisterPrefab("Mobs/Pirate_Tutor", pirate);
 
             // The pieces of the build menu: a foundation, a wall and a chest to stand on a build.
