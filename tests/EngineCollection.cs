@@ -27,6 +27,13 @@ public abstract class EngineTest : IDisposable
         EngineHost.Reset();
     }
 
+    // A tap on the button, and the frame that follows it.
+    protected static void Click(Component button)
+    {
+        EngineHost.Click(button.gameObject);
+        EngineHost.Frame();
+    }
+
     // Sets a serialized field, as the scene's serializer would; the field may be private or in a base class.
     protected static T Set<T>(T target, string field, object value)
     {
@@ -79,12 +86,6 @@ public abstract class GameSceneTest : EngineTest
     {
         EngineHost.Click(Control(control));
         EngineHost.Frames(frames);
-    }
-
-    protected static void Click(Component button)
-    {
-        EngineHost.Click(button.gameObject);
-        EngineHost.Frame();
     }
 
     // Pushes the joystick toward the place until the player stands within reach of it, or can't move.

@@ -142,12 +142,6 @@ public class TutorialTests : EngineTest
 
     private static Dialog ShownDialog => Object.FindObjectOfType<Dialog>();
 
-    private static void Click(Component button)
-    {
-        EngineHost.Click(button.gameObject);
-        EngineHost.Frame();
-    }
-
     private bool Enabled(string control) => _buttons.GetButtonObj(control).GetComponent<CustomButton>().enabled;
 
     [Fact]

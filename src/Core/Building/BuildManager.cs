@@ -25,11 +25,12 @@ namespace Core.Building
         }
 
         /// <summary>
-        /// Instantiates the piece under parent at the local position and rotation given.
+        /// Instantiates the piece, found at buildPath in GetPieces, under parent at the local
+        /// position and rotation given.
         /// </summary>
-        public static GameObject Place(byte buildPath, int buildId, int level, Transform parent, Vector3 localPosition, Vector3 localRotation)
+        public static GameObject Place(GameItem piece, byte buildPath, int buildId, int level, Transform parent, Vector3 localPosition, Vector3 localRotation)
         {
-            GameObject unit = Object.Instantiate(Resources.Load<GameObject>(PrefabsFolder + GetPieces()[buildPath].Id), parent);
+            GameObject unit = Object.Instantiate(Resources.Load<GameObject>(PrefabsFolder + piece.Id), parent);
             unit.transform.localPosition = localPosition;
             unit.transform.localEulerAngles = localRotation;
             BuildUnit build = unit.GetComponent<BuildUnit>();
@@ -64,12 +65,13 @@ namespace Core.Building
         /// </summary>
         public static void LoadBuilds()
         {
+            List<GameItem> pieces = GetPieces();
             Dictionary<int, Transform> builds = new Dictionary<int, Transform>();
             foreach (BuildContainer container in UnitySharedLogic.Instance.SharedLogic.Get<BuildModule>().GetContainers())
             {
                 Transform parent;
                 builds.TryGetValue(container.BuildParentID, out parent);
-                GameObject unit = Place(container.BuildPath, container.BuildID, container.Level, parent,
+                GameObject unit = Place(pieces[container.BuildPath], container.BuildPath, container.BuildID, container.Level, parent,
                     new Vector3(container.LocalPositionX, container.LocalPositionY, container.LocalPositionZ),
                     new Vector3(container.LocalRotationX, container.LocalRotationY, container.LocalRotationZ));
                 if (unit.GetComponent<BuildUnit>() != null) builds[container.BuildID] = unit.transform;

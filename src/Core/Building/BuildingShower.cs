@@ -40,6 +40,7 @@ namespace Core.Building
         [SerializeField] private Button _deleteButton;
         [SerializeField] private float _placeDistance = 2f;
 
+        private List<GameItem> _pieces;
         private readonly List<Toggle> _toggles = new List<Toggle>();
         private BuildingUIState _state;
 
@@ -49,7 +50,8 @@ namespace Core.Building
             CloseButton.onClick.AddListener(() => SetBuildingUIState(BuildingUIState.Hide));
             _upgradeButton.onClick.AddListener(() => SetBuildingUIState(BuildingUIState.Upgrade));
             _deleteButton.onClick.AddListener(() => SetBuildingUIState(BuildingUIState.Delete));
-            foreach (GameItem piece in BuildManager.GetPieces())
+            _pieces = BuildManager.GetPieces();
+            foreach (GameItem piece in _pieces)
             {
                 Toggle toggle = new GameObject(piece.Id, typeof(RectTransform)).AddComponent<Toggle>();
                 toggle.transform.SetParent(ScrollView.GetChild(0).GetChild(0), false);
@@ -90,7 +92,7 @@ namespace Core.Building
         {
             int index = _toggles.FindIndex(toggle => toggle.isOn);
             if (index < 0) return;
-            GameItem piece = BuildManager.GetPieces()[index];
+            GameItem piece = _pieces[index];
             Transform player = GameObject.FindGameObjectWithTag("Player").transform;
             Vector3 position = player.position + player.forward * _placeDistance;
             PlayerInventoryModule inventory = UnitySharedLogic.Instance.SharedLogic.Get<PlayerInventoryModule>();
@@ -119,7 +121,7 @@ namespace Core.Building
                 inventory.Remove(resource.Key, resource.Value);
             }
 
-            GameObject unit = BuildManager.Place((byte)index, BuildManager.NextBuildID(), 1, null, position, player.eulerAngles);
+            GameObject unit = BuildManager.Place(piece, (byte)index, BuildManager.NextBuildID(), 1, null, position, player.eulerAngles);
             if (under != null) unit.transform.SetParent(under.transform, true);
             UnitySharedLogic.Instance.SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.Build, piece.Id, 1);
             if (build != null) BuildUnit.OnTutorBuild();
