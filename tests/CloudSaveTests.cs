@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
+using ConcreteSharedLogic.src.Modules;
 using LiteNetLib;
 using Managers;
 using Networking;
@@ -193,16 +194,25 @@ public class CloudSaveTests : EngineTest
     }
 
     [Fact]
-    public void DeleteSaveAsksThenUploadsAFreshSaveResetsTheTokenAndQuits()
+    public void DeleteSaveAsksThenUploadsAFreshSaveResetsTheTokenOnlyWhenTheServerConfirmsAndQuits()
     {
         var game = Launch();
         game.SharedLogic.Get<ExperienceModule>().AddExp(100);
         SaveAndWait(game);
+        string token = TokenManager.Token;
 
         game.DeleteSave();
         Assert.Equal(GameLocalization.Localize("delete_save_title"), DialogText("Title"));
         EngineHost.Click(Child("No"));
         Assert.Null(Dialog());
+
+        // The upload goes unanswered: the token stays and the game goes on.
+        _server.Unanswered = CommandsCodes.SaveData;
+        game.DeleteSave();
+        EngineHost.Click(Child("Yes"));
+        Assert.True(Run(() => Logged("Timed out: " + CommandsCodes.SaveData) == 1));
+        Assert.Equal(token, TokenManager.Token);
+        Assert.False(EngineHost.QuitRequested);
 
         game.DeleteSave();
         EngineHost.Click(Child("Yes"));
@@ -273,29 +283,36 @@ public class CloudSaveTests : EngineTest
         Assert.Equal(2, Level(UnitySharedLogic.Instance));
     }
 
-    // The first request of that code gets no answer and times out into an empty reply: the time sync sends again,
-    // a first registration registers again.
-    [Theory]
-    [InlineData(CommandsCodes.DateTimeSync)]
-    [InlineData(CommandsCodes.Registration)]
-    public void RequestTimingOutAtStartIsRetried(CommandsCodes code)
+    // A returning player whose save download goes unanswered waits at the start; going to the
+    // background uploads nothing, and the next start loads the account's save.
+    [Fact]
+    public void UnansweredSaveDownloadLeavesTheAccountsSaveAsItWas()
     {
-        _server.Unanswered = code;
-
         var game = Launch();
+        game.SharedLogic.Get<ExperienceModule>().AddExp(100);
+        SaveAndWait(game);
 
-        Assert.Equal(1, Logged("Timed out: " + code));
-        Assert.Equal(1, Level(game));
+        _server.Unanswered = CommandsCodes.LoadData;
+        game = Launch(restart: true, waitInitialized: false);
+        Assert.True(Run(() => Logged("Timed out: " + CommandsCodes.LoadData) == 1));
+        EngineHost.ApplicationPause(true);
+        EngineHost.Frames(10);
+        Assert.False(game.IsInitialized);
+        Assert.Equal(0, Logged("Sending save"));
+
+        game = Launch(restart: true);
+        Assert.Equal(2, Level(game));
     }
 
     [Fact]
-    public void ConnectionLostForTheRestartTimeRestartsTheGameWhichComesBackWithTheServer()
+    public void ConnectionLostForTheRestartTimeSavesAndRestartsTheGameWhichComesBackWithTheServer()
     {
         RegisterLoaderScene();
         var game = Launch();
         int port = _server.Port;
         _server.Stop();
         Assert.True(Run(() => game.GetConnectionState() != ConnectionState.Connected));
+        game.SharedLogic.Get<PlayerInventoryModule>().Add("res_wood", 5);
 
         EngineHost.Frames(UnitySharedLogic.TimeToRestartWithoutInternet - 1, 1f);
         Assert.Equal(game, UnitySharedLogic.Instance);
@@ -304,6 +321,7 @@ public class CloudSaveTests : EngineTest
 
         _server.Start(port);
         Assert.True(Run(() => UnitySharedLogic.Instance.IsInitialized));
+        Assert.Equal(5, UnitySharedLogic.Instance.SharedLogic.Get<PlayerInventoryModule>().Count("res_wood"));
     }
 
     private static string SceneManagerName() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;

@@ -11,8 +11,7 @@ namespace Networking
     /// ServerIp:ServerPort without blocking; PollEvents, called from the main thread, delivers
     /// each reply to the request it answers. A request carries [code, id, token, data] and its
     /// reply [id, ok, data]; a request with no reply within its timeout, a refused one and the
-    /// ones pending when the connection drops go to their onFail, or with no onFail to their
-    /// onResult as an empty reply.
+    /// ones pending when the connection drops go to their onFail, if they have one.
     /// </summary>
     public class NetworkManager
     {
@@ -112,10 +111,7 @@ namespace Networking
                 return;
             _pending.Remove(id);
             Debug.LogWarning(reason);
-            if (request.OnFail != null)
-                request.OnFail(reason);
-            else
-                request.OnResult?.Invoke(new byte[0]);
+            request.OnFail?.Invoke(reason);
         }
 
         private void FailAll(string reason)

@@ -191,6 +191,7 @@ namespace ConcreteSharedLogic.src
                 WithoutInternetTime += Time.deltaTime;
                 if (WithoutInternetTime >= TimeToRestartWithoutInternet)
                 {
+                    Save();
                     Core.SceneLoader.FullReload();
                 }
             }
