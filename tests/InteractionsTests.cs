@@ -381,7 +381,7 @@ public class InteractionsSceneTests : GameSceneTest
     }
 
     [Fact]
-    public void AWallIsTakenDownInDeleteModeAndNotByInteract()
+    public void AWallIsTakenDownInDeleteModeAndNotByInteractAndStaysDownAfterARestart()
     {
         StartScene(TutorialStep.BuildChest + 1);
         Inventory.Add("res_wood", 1);
@@ -396,5 +396,8 @@ public class InteractionsSceneTests : GameSceneTest
         Mode("DeleteButton");
         Press("Delete");
         Assert.False(wall);
+
+        Restart();
+        Assert.Null(UnityEngine.Object.FindObjectOfType<RemoveInteraction>());
     }
 }

@@ -8,12 +8,13 @@ namespace Core.Interactions.Concrete {
 		}
 
 		/// <summary>
-		/// Removes directly with no save call. Does nothing when there is no IRemovable.
+		/// Removes and saves on the next frame. Does nothing when there is no IRemovable.
 		/// </summary>
 		public override void Run(GameObject interactor) {
 			IRemovable buildUnit = GetComponent<IRemovable>();
 			if (buildUnit == null) return;
 			buildUnit.Remove();
+			BuildManager.SaveAfterFrame();
 		}
 	}
 }
