@@ -98,6 +98,10 @@ namespace Host
                     new GameObject("Knob").transform.SetParent(stick.transform);
                     stick.AddComponent<CustomJoyStick>();
                 }
+                else if (control[0] == "Touchpad")
+                {
+                    go.AddComponent<CustomTouchpad>();
+                }
                 else
                 {
                     Set(go.AddComponent<CustomButton>(), "_buttonName", control.Length > 1 ? control[1] : control[0]);

@@ -55,6 +55,13 @@ public abstract class GameSceneTest : EngineTest
 {
     protected GameObject Player { get; private set; }
 
+    // A step still running when a test ends holds the lock.
+    public override void Dispose()
+    {
+        Core.Character.FirstPersonHands.FirstPersonControl.IsLockMove = false;
+        base.Dispose();
+    }
+
     protected void StartScene(TutorialStep step, byte[] save = null)
     {
         Environment.SetEnvironmentVariable("VERIFY_CONFIG_URL", "http://127.0.0.1:9/RaftConfig");

@@ -307,6 +307,37 @@ public class InteractionsSceneTests : GameSceneTest
         Assert.Equal(InventoryViewContext.Container, Window.CurrentContext);
     }
 
+    // A finger put down on the Touchpad, moved each frame and lifted.
+    private static void DragTouchpad(Vector2 move, int frames)
+    {
+        EngineHost.PointerDown(Control("Touchpad"));
+        EngineHost.Frame();
+        for (int i = 0; i < frames; i++)
+        {
+            EngineHost.Drag(Control("Touchpad"), move);
+            EngineHost.Frame();
+        }
+        EngineHost.PointerUp(Control("Touchpad"));
+        EngineHost.Frames(2);
+    }
+
+    [Fact]
+    public void ADragOnTheTouchpadTurnsThePlayerToTheAxeBehindButNotDuringTheInventoryStep()
+    {
+        StartScene(TutorialStep.BuildChest + 1);
+        var axe = Thing<InteractableIslandObject>(i => i.ItemId == "tool_axe").GetComponent<PickupInteraction>();
+        WalkTo(new Vector3(0, 0, 7));
+        Assert.NotSame(axe, AbstractInteraction.CurrentSelected);
+        DragTouchpad(new Vector2(100, 0), 9);
+        Assert.Same(axe, AbstractInteraction.CurrentSelected);
+
+        EngineHost.Reset();
+        StartScene(TutorialStep.OpenInvetory);
+        var facing = Player.transform.forward;
+        DragTouchpad(new Vector2(100, 0), 9);
+        Assert.Equal(facing, Player.transform.forward);
+    }
+
     // The build menu's entries: the chest, the foundation (the tutorial's piece) and the wall.
     private static BuildingShower Menu => UnityEngine.Object.FindObjectOfType<BuildingShower>();
 

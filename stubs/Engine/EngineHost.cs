@@ -194,6 +194,12 @@ namespace UnityEngine
             return Pointer<IPointerUpHandler>(target, (h, e) => h.OnPointerUp(e));
         }
 
+        // A finger that is down on the object moves by delta (pixels).
+        public static bool Drag(GameObject target, Vector2 delta)
+        {
+            return Pointer<IDragHandler>(target, (h, e) => { e.delta = delta; h.OnDrag(e); });
+        }
+
         // Press, release and click, as a tap on the object does.
         public static bool Click(GameObject target)
         {

@@ -1,5 +1,6 @@
 // Stands in for the Unity engine: the drag event of UnityEngine.EventSystems, which the game's move joystick
-// (CustomInput.CustomJoyStick) takes. The host and tests deliver a drag by calling OnDrag with a PointerEventData.
+// (CustomInput.CustomJoyStick) and look touchpad (CustomInput.CustomTouchpad) take. The host and tests deliver a drag
+// through EngineHost.Drag.
 namespace UnityEngine.EventSystems
 {
     public interface IDragHandler : IEventSystemHandler

@@ -103,6 +103,12 @@ namespace UnityEngine
             return false;
         }
 
+        // Turns by the Euler angles about the object's own axes.
+        public void Rotate(float xAngle, float yAngle, float zAngle)
+        {
+            _localRotation = _localRotation * Quaternion.Euler(new Vector3(xAngle, yAngle, zAngle));
+        }
+
         public void SetParent(Transform parent)
         {
             SetParent(parent, true);

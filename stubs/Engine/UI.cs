@@ -99,6 +99,7 @@ namespace UnityEngine.EventSystems
         }
 
         public Vector2 position { get; set; }
+        public Vector2 delta { get; set; }
         public GameObject pointerPress { get; set; }
     }
 }

@@ -1,12 +1,13 @@
 using System.Collections.Generic;
 using Core.Character.FirstPersonHands;
 using Core.Interactions;
+using CustomInput;
 using UnityEngine;
 
 /// <summary>
 /// Aim assist: while enabled, turns the player's view to the nearest interaction within reach in
 /// front of the player, so that InteractionDetector's ray catches it. Disabled while something else
-/// sets the look target.
+/// sets the look target; lets go of the view while the touchpad is dragged.
 /// </summary>
 public class FPTargetFinder : MonoBehaviour
 {
@@ -43,6 +44,7 @@ public class FPTargetFinder : MonoBehaviour
             }
         }
 
+        if (CustomTouchpad.IsDragging) best = null;
         if (best == _target) return;
         _target = best;
         _control.SetLookAtTarget(_target);

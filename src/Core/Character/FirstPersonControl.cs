@@ -5,7 +5,7 @@ namespace Core.Character.FirstPersonHands
 {
     /// <summary>
     /// Moves the player by the joystick axes and turns the body and the camera toward the look
-    /// target while one is set.
+    /// target while one is set, else by the touchpad's drag.
     /// </summary>
     public class FirstPersonControl : MonoBehaviour
     {
@@ -46,12 +46,18 @@ namespace Core.Character.FirstPersonHands
 
         private void Update()
         {
+            Vector2 turn = CustomTouchpad.TakeTurn();
             if (_lookAtTarget != null)
             {
                 Vector3 direction = _lookAtTarget.position - transform.position;
                 direction.y = 0f;
                 if (direction != Vector3.zero) transform.rotation = Quaternion.LookRotation(direction);
                 _cameraTrans.rotation = Quaternion.LookRotation(_lookAtTarget.position - _cameraTrans.position);
+            }
+            else
+            {
+                transform.Rotate(0f, turn.x, 0f);
+                _cameraTrans.Rotate(-turn.y, 0f, 0f);
             }
 
             CustomAxis vertical, horizontal;
