@@ -9,10 +9,13 @@ public class EventManagerTests
     class Listener
     {
         public readonly List<int> Received = new List<int>();
+        public EventManager PushesTwoOnOne;
 
         public void OnNumber(int value)
         {
             Received.Add(value);
+            if (value == 1)
+                PushesTwoOnOne?.PushEvent(2);
         }
     }
 
@@ -58,6 +61,25 @@ public class EventManagerTests
         events.SubscribeTo<int>(first.OnNumber);
         events.PushEvent(2);
         Assert.Equal(new[] { 2 }, first.Received);
+    }
+
+    [Fact]
+    public void AHandlerPushingTheSameEventAgainLetsTheRestOfTheFirstPushRun()
+    {
+        var events = new EventManager();
+        var gone = new Listener();
+        var pusher = new Listener { PushesTwoOnOne = events };
+        var last = new Listener();
+        events.SubscribeTo<int>(gone.OnNumber);
+        events.SubscribeTo<int>(pusher.OnNumber);
+        events.SubscribeTo<int>(last.OnNumber);
+        events.UnSubscribeTo<int>(gone.OnNumber);
+
+        events.PushEvent(1);
+
+        Assert.Equal(new[] { 1, 2 }, pusher.Received);
+        Assert.Equal(new[] { 2, 1 }, last.Received);
+        Assert.Equal(2, events.SubscribedCount<int>());
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -173,7 +173,7 @@ public class SaveTests
     [Fact]
     public void DeltaReadsPastLeftoverBytes()
     {
-        // The delta file is rewritten in place without truncation, so an older, longer delta's tail remains.
+        // A delta file written before the file was truncated on rewrite may still hold an older, longer delta's tail.
         var delta = new SaveDeltaStruct { OwnHash = 1, HashAppliedTo = 2, Data = new byte[] { 3 } };
         var bytes = Serializer.Serialize(delta).Concat(Serializer.Serialize(new SaveDeltaStruct { Data = new byte[40] })).ToArray();
 

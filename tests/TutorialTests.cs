@@ -194,6 +194,46 @@ public class TutorialTests : EngineTest
         Assert.True(Enabled("Inventory"));
     }
 
+    [Fact]
+    public void WalkingToTheChest_WithTheMentorClosedJustAfter_BringsBackOnlyTheChestsMentor()
+    {
+        Scene(TutorialStep.MoveControlToChest);
+        _player.transform.position = new Vector3(0, 0, 6.6f);
+        EngineHost.Frame();
+        Click(ShownDialog.transform.Find("CloseButton"));
+        EngineHost.Frames(10 * 30);
+        Click(ShownDialog.transform.Find("CloseButton"));
+        EngineHost.Frames(31 * 30);
+        Assert.Null(ShownDialog);
+    }
+
+    [Fact]
+    public void Chop_WithNoTreeWithin50_StillShowsTheMentor()
+    {
+        var tree = Obj("Tree", new Vector3(0, 0, 80)).AddComponent<ChopInteraction>();
+        Scene(TutorialStep.Chop);
+        Assert.NotNull(ShownDialog);
+        tree.OnFinish();
+        EngineHost.Frame();
+        Assert.Equal(TutorialStep.War, Step);
+    }
+
+    [Fact]
+    public void ResourceCollection_ResumedWithThePickupCounted_MovesOnAndLeavesTheUIShown()
+    {
+        var logic = ConcreteSLCreater.CreateNewSharedLogic(null);
+        logic.Get<TutorialModule>().SetCurrentStep(TutorialStep.ResourceCollection);
+        logic.Get<TutorialModule>().IncreaseTutorialStepCounter(TutorialStep.ResourceCollection);
+        logic.UpdateSerializedState();
+        Scene(TutorialStep.ResourceCollection, logic.SerializedState);
+        EngineHost.Frame();
+        Assert.Equal(TutorialStep.OpenCraftForAxe, Step);
+        Click(ShownDialog.transform.Find("CloseButton"));
+        Click(ShownDialog.transform.Find("CloseButton"));
+        Assert.All(Views.Instance.GetComponentsInChildren<CanvasGroup>().Where(g => g.gameObject == Views.Instance.gameObject),
+            group => Assert.Equal(1f, group.alpha));
+    }
+
     public static IEnumerable<object[]> Steps()
     {
         Action<TutorialTests> showCraft = t => Click(t._buttons.GetButtonObj("Craft").transform);

@@ -100,9 +100,10 @@ namespace Tutorial
 
             _playerObj.GetComponent<FPTargetFinder>().enabled = false;
 
-            // If no ChopInteraction lies within 50 units, targetTrans stays null and building the
-            // path fails.
-            InitWay(targetTrans);
+            // If no ChopInteraction lies within 50 units, targetTrans stays null and no path is
+            // shown.
+            if (targetTrans != null)
+                InitWay(targetTrans);
 
             _playerObj.GetComponent<FirstPersonControl>().SetLookAtTarget(targetTrans);
 

@@ -102,6 +102,9 @@ namespace Tutorial
 
 		private void DialogClosed()
 		{
+			// A dialog closed after Exit destroyed the canvas group belongs to a step that is over.
+			if (_simpleUICanvasGroup == null)
+				return;
 			_simpleUICanvasGroup.alpha = 1f;
 			
 			if(_openDialogAfterDelay != null){

@@ -89,7 +89,10 @@ namespace Tutorial
             // The forced look at the nearest pickup lasts 2 seconds, after which Execute takes
             // over camera aiming.
             _entity.StartCoroutine(SetNullTarget());
-            _entity.StartCoroutine(InitDialogsAfterFrame());
+            // As in BuildStep, a resumed step whose pickup is already counted ends at its first
+            // Execute and shows no dialogs.
+            if (UnitySharedLogic.Instance.SharedLogic.Get<TutorialModule>().GetTutorialStepCounter(StateID) == 0)
+                _entity.StartCoroutine(InitDialogsAfterFrame());
         }
 
         private IEnumerator InitDialogsAfterFrame()

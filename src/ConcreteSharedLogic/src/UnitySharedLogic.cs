@@ -443,9 +443,7 @@ namespace ConcreteSharedLogic.src
                 delta.OwnHash = byteNewerd.ComputeHash();
                 delta.HashAppliedTo = _lastSendedData.ComputeHash();
                 delta.Data = byteNewerd;
-                // OpenOrCreate does not truncate, so a shorter new delta leaves old trailing bytes
-                // in the file.
-                using (var fileStream = new FileStream(_saveDeltaPath, FileMode.OpenOrCreate))
+                using (var fileStream = new FileStream(_saveDeltaPath, FileMode.Create))
                 {
                     Serializer.SerializeUnsafeToStream(delta, fileStream);
                 }

@@ -10,6 +10,7 @@ namespace SharedLogic.Events
     public class EventManager : IEventManager
     {
         Dictionary<Type, List<ActionContainer>> _cache;
+        int _pushDepth;
 
         public EventManager()
         {
@@ -38,23 +39,33 @@ namespace SharedLogic.Events
                 // The count is fixed before the loop, so handlers added during dispatch only fire
                 // from the next push.
                 var count = subsribedHandlers.Count;
-                for (int i = 0; i != count; i++)
+                _pushDepth++;
+                try
                 {
-                    var action = subsribedHandlers[i];
+                    for (int i = 0; i != count; i++)
+                    {
+                        var action = subsribedHandlers[i];
 
-                    if (IsTargetAlive(action))
-                    {
-                        action.Method.Invoke(action.TargetReference.Target, new object[] { eventData });
-                    }
-                    else
-                    {
-                        // Dead entries are nulled here and removed after the loop, so the list is
-                        // not changed while indexing.
-                        subsribedHandlers[i] = null;
+                        if (IsTargetAlive(action))
+                        {
+                            action.Method.Invoke(action.TargetReference.Target, new object[] { eventData });
+                        }
+                        else
+                        {
+                            // Dead entries are nulled here and removed after the loop, so the list is
+                            // not changed while indexing.
+                            subsribedHandlers[i] = null;
+                        }
                     }
                 }
+                finally
+                {
+                    _pushDepth--;
+                }
 
-                subsribedHandlers.RemoveAll((x) => { return x == null; });
+                // A push made by a handler leaves the list to the outer push, whose indexes it keeps.
+                if (_pushDepth == 0)
+                    subsribedHandlers.RemoveAll((x) => { return x == null; });
             }
         }
 
