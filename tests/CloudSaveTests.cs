@@ -305,6 +305,17 @@ public class CloudSaveTests : EngineTest
     }
 
     [Fact]
+    public void UnansweredTimeSyncIsSentOnceMoreAndTheGameStarts()
+    {
+        _server.Unanswered = CommandsCodes.DateTimeSync;
+
+        Launch();
+
+        Assert.Equal(1, Logged("Syncing time [last]"));
+        Assert.True(SharedTime.IsSynced);
+    }
+
+    [Fact]
     public void ConnectionLostForTheRestartTimeSavesAndRestartsTheGameWhichComesBackWithTheServer()
     {
         RegisterLoaderScene();

@@ -131,7 +131,7 @@ namespace ConcreteSharedLogic.src
             if (PlayerPrefs.GetInt(IsSocialConnected, 0) == 1 && !ISocial.IsAuthenticated())
                 TryConnectGP();
             else
-                SendSynchTime(false);
+                SendSynchTime(true);
         }
 
         void SetServerIpAndPort()
@@ -148,7 +148,7 @@ namespace ConcreteSharedLogic.src
             ISocial.Authenticate((result) =>
             {
                 if (result)
-                    SendSynchTime(false);
+                    SendSynchTime(true);
                 else
                     YesNoDialog.Show(GameLocalization.Localize("gp_failed_title"),
                     GameLocalization.Localize("gp_failed_desc"),
@@ -157,7 +157,7 @@ namespace ConcreteSharedLogic.src
                             GameLocalization.Localize("skip"),
                             () =>
                             {
-                                SendSynchTime(false);
+                                SendSynchTime(true);
                             });
             });
         }
@@ -216,14 +216,14 @@ namespace ConcreteSharedLogic.src
             _network.Send(cmd, (data) =>
             {
                 SynchRequestHandler(data, cmd.Time, fullReloadIfFail);
-            }, null);
+            }, (reason) => SynchRequestHandler(null, cmd.Time, fullReloadIfFail));
         }
 
 
         private void SynchRequestHandler(byte[] data, long time, bool fullReloadIfFail)
         {
-            // An empty first reply is treated as a connectivity probe and the sync is sent once
-            // more; on a second failure the game only reloads when fullReloadIfFail is true.
+            // An empty or failed first reply is treated as a connectivity probe and the sync is
+            // sent once more; on a second failure the game reloads when fullReloadIfFail is true.
             if (data == null || data.Length == 0)// первый ответ для проверки интернет подключения не верен
             {
                 Debug.Log("Syncing time [last]");
@@ -242,7 +242,7 @@ namespace ConcreteSharedLogic.src
                             Core.SceneLoader.FullReload();
                         }
                     }
-                }, null);
+                }, (reason) => { if (fullReloadIfFail) Core.SceneLoader.FullReload(); });
             }
             else
             {
@@ -602,6 +602,8 @@ namespace ConcreteSharedLogic.src
             if (GetConnectionState() != ConnectionState.Connected)
                 return;
 
+            // Declining leaves saving as it was, off when a check or an unfinished load turned it off.
+            bool couldSave = CanSave;
             YesNoDialog.Show(GameLocalization.Localize("delete_save_title"),
                 GameLocalization.Localize("delete_save_description"),
                 GameLocalization.Localize("yes_button_key"), () =>
@@ -620,7 +622,7 @@ namespace ConcreteSharedLogic.src
                         Application.Quit();
                     }, null);
                 },
-                GameLocalization.Localize("no_button_key"), () => { CanSave = true; });
+                GameLocalization.Localize("no_button_key"), () => { CanSave = couldSave; });
         }
 
         public static StructSaveData UserSaveDataFromBytes(byte[] data)

@@ -41,10 +41,9 @@ namespace Core.Commands
         public float ExecutedTime => _tempExec;
 
         /// <summary>
-        /// With an execution time of 0 the ratio is NaN or infinite; Clamp01 then bounds the
-        /// result.
+        /// A wait with an execution time of 0 has nothing left to wait for and reports 1.
         /// </summary>
-        public float Progress => Mathf.Clamp01(_tempExec / _executionTime);
+        public float Progress => _executionTime > 0 ? Mathf.Clamp01(_tempExec / _executionTime) : 1f;
 
         public void Construct(CmdWaitData data)
         {

@@ -110,6 +110,7 @@ namespace GALMEZA.CrossPromo
                     isSuccess = false;
                 }
             }
+            www.Dispose();
             
             SendCallback(isSuccess);
         }

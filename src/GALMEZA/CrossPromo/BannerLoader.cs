@@ -140,11 +140,13 @@ namespace GALMEZA.CrossPromo
             if (www.isNetworkError || www.isHttpError)
             {
                 Debug.Log($"Banner {bannerID} download failed: {www.error}");
+                www.Dispose();
                 loadResult(false);
                 yield break;
             }
             
             Texture2D texture = DownloadHandlerTexture.GetContent(www);
+            www.Dispose();
             // The Unity object bool test catches both a null and a destroyed texture.
             if (texture)
             {
