@@ -266,9 +266,9 @@ public class TutorialTests : EngineTest
             Click(ShownDialog.transform.Find("BackButton"));
             Assert.True(mob.GetComponent<HumanoidTutorInput>().IsActive);
             t._player.transform.position = mob.transform.position + Vector3.back;
-            EngineHost.PointerDown(CustomButton.AllButtons1["Attack"].gameObject);
+            EngineHost.PointerDown(CustomButton.AllButtons["Attack"].gameObject);
             Assert.True(EngineHost.RunUntil(() => mob.Health <= 0, 150));
-            EngineHost.PointerUp(CustomButton.AllButtons1["Attack"].gameObject);
+            EngineHost.PointerUp(CustomButton.AllButtons["Attack"].gameObject);
         }, TutorialStep.OpenPirateContainer);
         yield return Case(TutorialStep.OpenPirateContainer, t =>
         {

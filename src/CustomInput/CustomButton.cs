@@ -11,7 +11,7 @@ namespace CustomInput
     /// </summary>
     public class CustomButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     {
-        public static readonly Dictionary<string, CustomButton> AllButtons1 = new Dictionary<string, CustomButton>();
+        public static readonly Dictionary<string, CustomButton> AllButtons = new Dictionary<string, CustomButton>();
 
         [SerializeField] private string _buttonName;
 
@@ -23,7 +23,7 @@ namespace CustomInput
 
         private void Awake()
         {
-            AllButtons1[_buttonName] = this;
+            AllButtons[_buttonName] = this;
         }
 
         public void OnPointerDown(PointerEventData eventData)

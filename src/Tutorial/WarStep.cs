@@ -160,7 +160,7 @@ namespace Tutorial
             _playerObj.GetComponent<FirstPersonControl>().SetLookAtTarget(null);
             SimpleUI.SimpleUI.Instance.Hide<ModalBlockerUI>();
             // Releases the attack button in case the blocker removal leaves it held down.
-            CustomInput.CustomButton.AllButtons1["Attack"].Release();
+            CustomInput.CustomButton.AllButtons["Attack"].Release();
             FirstPersonControl.IsLockMove = false;
             if (_openDialogAfterDelay != null)
             {

@@ -77,17 +77,17 @@ namespace ConcreteSharedLogic.Modules
             switch (type)
             {
                 case QuestParameterType.IsCompleted:
-                    var _quest = GetQuestByID(questId);
+                    var questInfo = GetQuestByID(questId);
                     if (state && !result.IsCompleted)
                         AnalManager.OnQuestDone(questId, SharedLogic.Get<ExperienceModule>().GetLvl(), SceneNames.CurrentScene);
 
                     result.IsCompleted = state;
 
-                    if (state && _quest.AutoReward)
+                    if (state && questInfo.AutoReward)
                     {
                         CollectReward(questId);
                     }
-                    else if (state && !_quest.AutoReward)
+                    else if (state && !questInfo.AutoReward)
                     {
                         for (int i = 0; i < State.AllQuests.Count; i++)
                         {
@@ -98,9 +98,9 @@ namespace ConcreteSharedLogic.Modules
                     }
                     break;
                 case QuestParameterType.IsRewardTaken:
-                    _quest = GetQuestByID(questId);
+                    questInfo = GetQuestByID(questId);
                     if (state && !result.IsRewardTaken)
-                        SharedLogic.EventManager.PushEvent(new QuestRewardTakenEvent(_quest));
+                        SharedLogic.EventManager.PushEvent(new QuestRewardTakenEvent(questInfo));
                     result.IsRewardTaken = state;
                     if (result.IsTracked && state)
                         SetQuestState(QuestParameterType.IsTracked, questId);
@@ -114,9 +114,9 @@ namespace ConcreteSharedLogic.Modules
                     result.IsTracked = state;
                     break;
                 case QuestParameterType.IsTaken:
-                    _quest = GetQuestByID(questId);
+                    questInfo = GetQuestByID(questId);
                     if (state && !result.IsTaken)
-                        SharedLogic.EventManager.PushEvent(new QuestTakedEvent(_quest));
+                        SharedLogic.EventManager.PushEvent(new QuestTakedEvent(questInfo));
                     if (!result.IsTaken && state)
                         AnalManager.OnQuestTaken(questId, SharedLogic.Get<ExperienceModule>().GetLvl(), SceneNames.CurrentScene);
                     result.IsTaken = state;
@@ -285,25 +285,25 @@ namespace ConcreteSharedLogic.Modules
             }
         }
 
-        private bool CheckRequiresByType(ActionType conditionType, ConfigUtils.CompareType compareType, string counter)
+        private bool CheckRequiresByType(ActionType conditionType, ConfigUtils.CompareType compareType, string requirement)
         {
             switch (conditionType)
             {
                 case ActionType.PlayerEnergy:
-                    var intCounter = Int32.Parse(counter);
-                    return ConfigUtils.CompareByType(compareType, _energyModul.GetCurrentEnergy(), intCounter);
+                    var requiredEnergy = Int32.Parse(requirement);
+                    return ConfigUtils.CompareByType(compareType, _energyModul.GetCurrentEnergy(), requiredEnergy);
                 case ActionType.Buildings:
-                    var intCouneter2 = Int32.Parse(counter);
-                    return _buildModul.GetContainers().AnyF(x => x.BuildID == intCouneter2);
+                    var requiredBuildId = Int32.Parse(requirement);
+                    return _buildModul.GetContainers().AnyF(x => x.BuildID == requiredBuildId);
                 case ActionType.PlayerLevel:
-                    var intCouneter = Int32.Parse(counter);
-                    return ConfigUtils.CompareByType(compareType, _expModul.GetLvl(), intCouneter);
+                    var requiredLevel = Int32.Parse(requirement);
+                    return ConfigUtils.CompareByType(compareType, _expModul.GetLvl(), requiredLevel);
                 case ActionType.OpenRegion:
                     return false;
                 case ActionType.SessionCount:
                     return false;
                 case ActionType.QuestComplete:
-                    var questiIdHash = counter.ComputeHash();
+                    var questiIdHash = requirement.ComputeHash();
                     QuestContainerObj quest = State.AllQuests.FirstOrDefaultF(x => x.QuestId == questiIdHash);
                     return quest?.IsRewardTaken ?? false;
                 default:
@@ -506,10 +506,10 @@ namespace ConcreteSharedLogic.Modules
             };
         }
 
-        public void CollectReward(string questQuestId)
+        public void CollectReward(string questId)
         {
-            var quest = _allQuestConfigs.FirstF(c => c.Id == questQuestId);
-            if (!GetQuestState(QuestParameterType.IsCompleted, questQuestId))
+            var quest = _allQuestConfigs.FirstF(c => c.Id == questId);
+            if (!GetQuestState(QuestParameterType.IsCompleted, questId))
             {
                 Debug.LogWarning("Try to get reawt from not completed quest");
                 return;
@@ -528,8 +528,8 @@ namespace ConcreteSharedLogic.Modules
             SharedLogic.Get<ExperienceModule>().AddExp(quest.QuestRewardExp);
             SharedLogic.Get<MoneyModule>().AddMoney((uint) quest.QuestRewardMoney);
 
-            SetQuestState(QuestParameterType.IsRewardTaken, questQuestId, true);
-            SetQuestState(QuestParameterType.IsTracked, questQuestId, false);
+            SetQuestState(QuestParameterType.IsRewardTaken, questId, true);
+            SetQuestState(QuestParameterType.IsTracked, questId, false);
         }
     }
 }

@@ -431,18 +431,18 @@ namespace ConcreteSharedLogic.src
         /// Writes a BsDiff patch from the last sent save to the current state, with hashes of the
         /// patch and of its base so a stale or altered file can be rejected when loaded.
         /// </summary>
-        private void CreateNewDelta(byte[] _lastSendedData, byte[] serialisedState)
+        private void CreateNewDelta(byte[] lastSendedData, byte[] serialisedState)
         {
             SaveDeltaStruct delta = new SaveDeltaStruct();
             var resultMemStream = new MemoryStream();
             try
             {
-                BsDiff.BinaryPatchUtility.Create(_lastSendedData, serialisedState, resultMemStream);
-                var byteNewerd = resultMemStream.ToArray();
+                BsDiff.BinaryPatchUtility.Create(lastSendedData, serialisedState, resultMemStream);
+                var patch = resultMemStream.ToArray();
 
-                delta.OwnHash = byteNewerd.ComputeHash();
-                delta.HashAppliedTo = _lastSendedData.ComputeHash();
-                delta.Data = byteNewerd;
+                delta.OwnHash = patch.ComputeHash();
+                delta.HashAppliedTo = lastSendedData.ComputeHash();
+                delta.Data = patch;
                 using (var fileStream = new FileStream(_saveDeltaPath, FileMode.Create))
                 {
                     Serializer.SerializeUnsafeToStream(delta, fileStream);
@@ -518,10 +518,10 @@ namespace ConcreteSharedLogic.src
                     BsDiff.BinaryPatchUtility.Apply(oldDataMemStream,
                         () =>
                         {
-                            var currState = new MemoryStream();
-                            currState.Write(saveDelta.Data, 0, saveDelta.Data.Length);
-                            currState.Position = 0;
-                            return currState;
+                            var patchStream = new MemoryStream();
+                            patchStream.Write(saveDelta.Data, 0, saveDelta.Data.Length);
+                            patchStream.Position = 0;
+                            return patchStream;
                         },
                         newDataMemStream);
                     var resultSaveData = newDataMemStream.ToArray();

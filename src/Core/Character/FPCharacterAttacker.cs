@@ -53,7 +53,7 @@ namespace Core.Character.InputSpace
             }
 
             CustomButton attack;
-            if (_useInputs || CustomButton.AllButtons1.TryGetValue("Attack", out attack) && attack.GetButton())
+            if (_useInputs || CustomButton.AllButtons.TryGetValue("Attack", out attack) && attack.GetButton())
             {
                 _useTimer = _useTime;
             }

@@ -35,10 +35,10 @@ namespace Core.Commands
         {
             // Trigger colliders are ignored, so a noizable that has only trigger colliders never
             // hears the noise.
-            var colliders = 
+            var hitCount = 
                 Physics.OverlapSphereNonAlloc(_targetTransform.position, _radius, _hits, _layers, QueryTriggerInteraction.Ignore);
 
-            for (int i = 0; i < colliders; i++)
+            for (int i = 0; i < hitCount; i++)
             {
                 for (int j = 0; j < AbstractNoizable.NoizablesCache.Count; j++)
                 {

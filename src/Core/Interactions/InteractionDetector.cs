@@ -84,7 +84,7 @@ namespace Core.Interactions {
 				case InteractionType.Default: {
 					// Default runs on press and first checks that the item fits the inventory.
 					// Upgrade and Destroy run on release.
-					if (CustomInput.CustomButton.AllButtons1["Interact"].GetButtonDown()) {
+					if (CustomInput.CustomButton.AllButtons["Interact"].GetButtonDown()) {
 						if (!currentInteraction.CanBeDroppedInInventory()) {
 							HUDView.Notify(GameLocalization.Localize("full_inventory_key"));
 							return;
@@ -93,12 +93,12 @@ namespace Core.Interactions {
 					}
 				} break;
 				case InteractionType.Upgrade: {
-					if (CustomInput.CustomButton.AllButtons1["Build"].GetButtonUp()) {
+					if (CustomInput.CustomButton.AllButtons["Build"].GetButtonUp()) {
 						currentInteraction.Run(gameObject);
 					}
 				} break;
 				case InteractionType.Destroy: {
-					if (CustomInput.CustomButton.AllButtons1["Delete"].GetButtonUp()) {
+					if (CustomInput.CustomButton.AllButtons["Delete"].GetButtonUp()) {
 						currentInteraction.Run(gameObject);
 					}
 				} break;

@@ -36,12 +36,12 @@ namespace ExportLib.ConversionHandlers {
 			foreach (var pair in pairs) {
 				var kvPair = pair.Split(':');
 				var keyStr = kvPair[0].Trim();
-				var valStr2 = kvPair[1].Trim();
+				var valueStr = kvPair[1].Trim();
 
 				// The proxy fields have the key and value types, so each converts as a field of its type.
 				var proxy = Activator.CreateInstance(typeof(KeyValuePairProxy<,>).MakeGenericType(fType.GetGenericArguments()));
 				_composite.Convert(keyStr, proxy.GetType().GetField("key"), proxy);
-				_composite.Convert(valStr2, proxy.GetType().GetField("value"), proxy);
+				_composite.Convert(valueStr, proxy.GetType().GetField("value"), proxy);
 				var key = proxy.GetType().GetField("key").GetValue(proxy);
 
 				// A duplicate key throws.

@@ -18,12 +18,12 @@ namespace GALMEZA.CrossPromo
         /// </summary>
         private readonly Dictionary<string, bool> _loadResults = new Dictionary<string, bool>();
         private Action _completeUpdateCallback;
-        private readonly string _serverIP;
+        private readonly string _serverUrl;
 
-        public BannerLoader(BannerConfigLoader configLoader, string serverIP)
+        public BannerLoader(BannerConfigLoader configLoader, string serverUrl)
         {
             _configLoader = configLoader;
-            _serverIP = serverIP;
+            _serverUrl = serverUrl;
         }
 
         public bool IsLoadComplete { get; private set; }
@@ -116,7 +116,7 @@ namespace GALMEZA.CrossPromo
         {
             // The file is fetched by name from the server host; the result is stored under the
             // banner's ID.
-            yield return Load(WebLoadingConstants.GetLoadFileURL(_serverIP, bannerData.Banner_File), bannerData.Banner_ID,
+            yield return Load(WebLoadingConstants.GetLoadFileURL(_serverUrl, bannerData.Banner_File), bannerData.Banner_ID,
                 (isLoaded) =>
                 {
                     AddToResultStorage(bannerData, isLoaded);

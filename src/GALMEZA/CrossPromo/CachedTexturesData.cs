@@ -27,8 +27,8 @@ namespace GALMEZA.CrossPromo
 
         public static void UpdateTextureData(string imageID, Texture2D img)
         {
-            var savingSprite = new TextureData { Width = img.width, Height = img.height };
-            PlayerPrefs.SetString(GetDataKey(imageID), TextureDataToJson(savingSprite));
+            var textureData = new TextureData { Width = img.width, Height = img.height };
+            PlayerPrefs.SetString(GetDataKey(imageID), TextureDataToJson(textureData));
         }
 
         public static TextureData GetTextureData(string imageID)

@@ -54,7 +54,7 @@ namespace UI.PlayerControls
         private static bool Clicked(string button)
         {
             CustomButton input;
-            return CustomButton.AllButtons1.TryGetValue(button, out input) && input.GetButtonUp();
+            return CustomButton.AllButtons.TryGetValue(button, out input) && input.GetButtonUp();
         }
     }
 }

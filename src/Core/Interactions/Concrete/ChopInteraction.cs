@@ -92,17 +92,17 @@ namespace Core.Interactions.Concrete {
 					}
 				}
 				// The first qualifying tool definition is the one named in the notice.
-				ToolsGameItem lackText = null;
+				ToolsGameItem missingTool = null;
 				for (int i = 0; i < _toolsList.Count; i++)
 				{
-					lackText = _toolsList[i];
-					if (lackText.ToolType == ToolType && lackText.Tier >= MinToolTier) {
+					missingTool = _toolsList[i];
+					if (missingTool.ToolType == ToolType && missingTool.Tier >= MinToolTier) {
 						break;
 					}
 				}
 
 				if (!isSilence) {
-					HUDView.Notify(GameLocalization.Localize("no_have_tool") + " " + GameLocalization.Localize(lackText.GetNameKey()), lackText.LoadIcon());
+					HUDView.Notify(GameLocalization.Localize("no_have_tool") + " " + GameLocalization.Localize(missingTool.GetNameKey()), missingTool.LoadIcon());
 				}
 				return false;
 			}
@@ -210,7 +210,7 @@ namespace Core.Interactions.Concrete {
 
 			// Continues while Interact is held, no loss signal has arrived, and the tool is still
 			// equipped. The player creeps forward at 1 unit per second.
-			while (CustomInput.CustomButton.AllButtons1["Interact"].GetButton() && !_stopping && _equipmentModule.IsWeaponEquiped(neededTool)) {
+			while (CustomInput.CustomButton.AllButtons["Interact"].GetButton() && !_stopping && _equipmentModule.IsWeaponEquiped(neededTool)) {
 				_attacker.SetUseInputs(true);
 				if (Vector3.SqrMagnitude(LookAtTarget.position - _firstPersonControl.transform.position) > ChopDistance * ChopDistance) {
 					_firstPersonControl.transform.position += _firstPersonControl.transform.forward * 1f * Time.deltaTime;
