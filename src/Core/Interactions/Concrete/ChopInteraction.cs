@@ -181,7 +181,7 @@ namespace Core.Interactions.Concrete {
 				if (_equipedFromFastSlot) {
 					_equipmentModule.UseFastUsageSlot();
 				} else {
-					_equipmentModule.EquipWeapon(0, _itemIndx);
+					_equipmentModule.EquipWeapon(StoragesModule.InventoryId, _itemIndx);
 				}
 			}
 
@@ -241,11 +241,11 @@ namespace Core.Interactions.Concrete {
 				if (_equipedFromFastSlot) {
 					_equipmentModule.UseFastUsageSlot();
 				} else {
-					SharedLogic.ConcreteSharedLogic.src.Modules.IStorage inventory = _storagesModule.GetById(0);
+					SharedLogic.ConcreteSharedLogic.src.Modules.IStorage inventory = _storagesModule.GetById(StoragesModule.InventoryId);
 					SharedLogic.ConcreteSharedLogic.Items.GameItemsStack stack = inventory.GetAt(_itemIndx);
 					// Re-equips from the slot only if it is now empty or still holds a tool.
 					if (stack.IsEmpty() || Definitions.Get<GameItem>(stack.ItemId).GetType() == typeof(ToolsGameItem)) {
-						_equipmentModule.EquipWeapon(0, _itemIndx);
+						_equipmentModule.EquipWeapon(StoragesModule.InventoryId, _itemIndx);
 					}
 				}
 			}
