@@ -271,7 +271,7 @@ public class CloudSaveTests : EngineTest
         EngineHost.Click(Child("No"));
         Assert.True(Run(() => UnitySharedLogic.Instance != game && UnitySharedLogic.Instance.IsInitialized));
         Assert.Equal(2, Level(UnitySharedLogic.Instance));
-        Assert.True(Run(() => SceneManagerName() == Core.SceneLoader.GameScene));
+        Assert.True(Run(() => ActiveSceneName() == Core.SceneLoader.GameScene));
 
         // The next start signs in again (the sign-in stand-in refuses until the player signs in) and loads the account's save.
         Launch(restart: true, waitInitialized: false);
@@ -335,7 +335,7 @@ public class CloudSaveTests : EngineTest
         Assert.Equal(5, UnitySharedLogic.Instance.SharedLogic.Get<PlayerInventoryModule>().Count("res_wood"));
     }
 
-    private static string SceneManagerName() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+    private static string ActiveSceneName() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
     [Fact]
     public void WithoutServerConfigTheGameStaysOfflineAndCheatOrClockDialogsStopSaving()

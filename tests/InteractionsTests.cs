@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
@@ -68,11 +67,6 @@ public class InteractionsTests : EngineTest
         return go;
     }
 
-    private static object Get(object target, string field)
-    {
-        return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-    }
-
     // A thing with a collider at the position, carrying the given components (added in order).
     private static GameObject Thing(Vector3 position, params Type[] components)
     {
@@ -103,9 +97,9 @@ public class InteractionsTests : EngineTest
     [Fact]
     public void InteractPicksUpIntoTheInventoryUnlessItIsFull()
     {
-        var stone = Thing(new Vector3(0f, 0f, 2f), typeof(InteractableIslandObject), typeof(PickupInteraction));
-        stone.GetComponent<InteractableIslandObject>().ItemId = "res_wood";
-        stone.GetComponent<InteractableIslandObject>().Count = 3;
+        var wood = Thing(new Vector3(0f, 0f, 2f), typeof(InteractableIslandObject), typeof(PickupInteraction));
+        wood.GetComponent<InteractableIslandObject>().ItemId = "res_wood";
+        wood.GetComponent<InteractableIslandObject>().Count = 3;
         int pickups = 0;
         PickupInteraction.OnTutorPickup = () => pickups++;
 
@@ -113,14 +107,14 @@ public class InteractionsTests : EngineTest
         Press("Interact");
         EngineHost.Frames(30);
         Assert.Equal(L("full_inventory_key"), _notice.text);
-        Assert.True(stone);
+        Assert.True(wood);
         Assert.Equal(0, pickups);
 
         Inventory.Remove("res_wood", 1);
         Press("Interact");
-        Assert.True(stone);
+        Assert.True(wood);
         EngineHost.Frames(30);
-        Assert.False(stone);
+        Assert.False(wood);
         Assert.Equal(1, pickups);
         Assert.Equal(20 * StoragesModule.InventorySize, Inventory.Count("res_wood"));
     }

@@ -260,7 +260,7 @@ public class PromoTests : EngineTest
             Assert.True(result);
             Assert.True(verify.JsonLoaded);
             Assert.Equal("127.0.0.1", verify.PrimaryMultiplayerServer.IPAdress);
-            Assert.Equal(9096, verify.SecondaryBillingServer.Port);
+            Assert.Equal(BillingServer.DefaultPort, verify.SecondaryBillingServer.Port);
             Assert.Equal(10f, verify.Timers.FirstMinuteVerifyTime);
             Assert.NotNull(verify.SupportedAppVersions);
         }

@@ -276,7 +276,7 @@ public class TutorialTests : EngineTest
             Assert.True(mob.GetComponent<UseEventInteraction>().enabled);
             Views.Instance.GetOrCreate<InventoryView>().Show(InventoryViewContext.Container);
         }, TutorialStep.Build);
-        yield return Case(TutorialStep.Build, t => t.BuildFour(), TutorialStep.OpenCraftForBox);
+        yield return Case(TutorialStep.Build, t => t.BuildPieces(), TutorialStep.OpenCraftForBox);
         yield return Case(TutorialStep.OpenCraftForBox, showCraft, TutorialStep.CloseCraftAfterBox);
         yield return Case(TutorialStep.CloseCraftAfterBox, closeCraft, TutorialStep.BuildChest + 1);
     }
@@ -286,13 +286,13 @@ public class TutorialTests : EngineTest
         return new object[] { step, act, next };
     }
 
-    private void BuildFour(int builds = 4)
+    private void BuildPieces(int pieces = 4)
     {
         // The step enables Build once the player stands on the place.
         _buttons.EnableButton("Build");
         Click(_buttons.GetButtonObj("Build").transform);
         // The build menu raises this for each piece placed.
-        for (var i = 0; i < builds; i++)
+        for (var i = 0; i < pieces; i++)
         {
             BuildUnit.OnTutorBuild();
         }
@@ -330,7 +330,7 @@ public class TutorialTests : EngineTest
     public void TheStepAndItsCountersSurviveARestart()
     {
         Scene(TutorialStep.Build);
-        BuildFour(2);
+        BuildPieces(2);
         _shower.SetBuildingUIState(BuildingUIState.Build);
         var logic = UnitySharedLogic.Instance.SharedLogic;
         logic.UpdateSerializedState();
@@ -340,7 +340,7 @@ public class TutorialTests : EngineTest
         Scene(TutorialStep.MoveControl, save);
         Assert.Equal(TutorialStep.Build, Step);
         Assert.Equal(2, Module.GetTutorialStepCounter(TutorialStep.Build));
-        BuildFour(2);
+        BuildPieces(2);
         EngineHost.Frame();
         Assert.Equal(TutorialStep.OpenCraftForBox, Step);
     }

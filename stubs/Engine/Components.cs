@@ -37,7 +37,6 @@ namespace UnityEngine
             return new AnimatorStateInfo();
         }
 
-        // Null, as for an animator without a humanoid avatar.
         // The avatar's bone is the child named after it ("Head"), null when there is none.
         public Transform GetBoneTransform(HumanBodyBones humanBoneId)
         {

@@ -1,5 +1,5 @@
 // Stands in for the Unity engine's events (UnityEngine.Events), pointer events (UnityEngine.EventSystems, driven by
-// EngineHost.PointerDown/PointerUp/Click), the few UI components the scripts use (UnityEngine.UI) and the Unity Ads
+// EngineHost.PointerDown/PointerUp/Click/Drag), the few UI components the scripts use (UnityEngine.UI) and the Unity Ads
 // namespace (UnityEngine.Advertisements, of which nothing is used). Kept small: every extra UI name risks a clash.
 using System;
 using System.Collections.Generic;
@@ -78,6 +78,11 @@ namespace UnityEngine.EventSystems
     public interface IPointerClickHandler : IEventSystemHandler
     {
         void OnPointerClick(PointerEventData eventData);
+    }
+
+    public interface IDragHandler : IEventSystemHandler
+    {
+        void OnDrag(PointerEventData eventData);
     }
 
     public partial class EventSystem : MonoBehaviour
